@@ -79,7 +79,7 @@ public class AlertPanelSetting
     /// <summary>
     /// 设置描述
     /// </summary>
-    public AlertPanelSetting SetDescribe(string text, TextAnchor anchor)
+    public AlertPanelSetting SetDescribe(string text, TextAnchor anchor = TextAnchor.UpperLeft)
     {
         // A null or empty text hides the description; the anchor sets its text alignment.
         descText = text;

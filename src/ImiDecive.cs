@@ -1,4 +1,3 @@
-using Excel;
 using System;
 using System.Collections;
 using System.Collections.Generic;

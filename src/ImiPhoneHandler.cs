@@ -52,7 +52,7 @@ public class ImiPhoneHandler : BaseService
             })
             .SetTitle("连接异常")
             .SetDescribe("1.请将手机和电视连接同一WLAN\n2.打开电视体感软件\n3.重试手机体感相机")
-            .SetDirection(IsPlaying() ? AlertPanelDirection.Right : AlertPanelDirection.Middle)
+            .SetDirection(IsPlaying() ? AlertPanelDirection.Horizontal : AlertPanelDirection.Vertical)
             .Show();
     }
 
@@ -70,7 +70,7 @@ public class ImiPhoneHandler : BaseService
             })
             .SetTitle("连接异常")
             .SetDescribe("1.请将手机和电视连接同一WLAN\n2.打开电视体感软件\n3.重试手机体感相机")
-            .SetDirection(IsPlaying() ? AlertPanelDirection.Right : AlertPanelDirection.Middle)
+            .SetDirection(IsPlaying() ? AlertPanelDirection.Horizontal : AlertPanelDirection.Vertical)
             .Show();
     }
 

@@ -190,12 +190,12 @@ public class LaunchFragment : BaseFragment
 					{
 						(panel as MainPanel2).OpenNoWifiDialog();
 					}
-					(panel as MainPanel2).CheckWIFIConnectedEvent();
+					(panel as MainPanel2).CheckWIFINotConnectEvent();
 				}
 				else
 				{
 					Search();
-					(panel as MainPanel2).CheckWIFINotConnectEvent();
+					(panel as MainPanel2).CheckWIFIConnectedEvent();
 				}
 				break;
 			case 1:

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Excel;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Newtonsoft.Json.Linq;

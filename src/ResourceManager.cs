@@ -80,14 +80,12 @@ public class ResourceManager
 
         public void LoadAsync()
         {
+            // Only a first load starts LoadTask; an asset that is loading or loaded keeps its state.
             if (state == AssetState.None)
             {
                 App.Ins.Mono.Call(LoadTask());
+                state = AssetState.Loading;
             }
-
-            // A synchronous Load followed by LoadAsync sets state back to Loading even though the
-            // asset is present; LoadTask is not started again.
-            state = AssetState.Loading;
         }
 
         public IEnumerator LoadTask()

@@ -47,7 +47,7 @@ public class ToastManager
         root = GameObject.Find("App/UI/Canvas/Toast").gameObject;
     }
 
-    public void Show(string text, float duration)
+    public void Show(string text, float duration = 2)
     {
         ToastData data = new ToastData(text, duration);
         datas.Add(data);

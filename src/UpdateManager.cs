@@ -20,6 +20,11 @@ public class UpdateManager
 
     public bool done;
 
+    /// <summary>
+    /// Root URL of the update server, where version.txt, updateLog.txt and kuwan.apk are.
+    /// </summary>
+    public string root = "http://updates.example/kuwan/latest/";
+
     public void Init(int version)
     {
         this.version = version;
@@ -62,7 +67,7 @@ public class UpdateManager
         string error = null;
         App.Ins.PanelMgr.Show<WaitingPanel>();
 
-        this.versionReq = UnityWebRequest.Get("http://updates.example/kuwan/latest/version.txt?" + this.random.NextDouble());
+        this.versionReq = UnityWebRequest.Get(this.root + "version.txt?" + this.random.NextDouble());
         this.versionReq.timeout = 10;
         if (this.versionReq == null)
         {
@@ -108,7 +113,7 @@ public class UpdateManager
 
         if (this.version < serverVersion)
         {
-            this.updateLogReq = UnityWebRequest.Get("http://updates.example/kuwan/latest/updateLog.txt?" + this.random.NextDouble());
+            this.updateLogReq = UnityWebRequest.Get(this.root + "updateLog.txt?" + this.random.NextDouble());
             this.updateLogReq.timeout = 10;
             if (this.updateLogReq == null)
             {
@@ -184,7 +189,7 @@ public class UpdateManager
     {
         downloadReq = new DownloadRequest
         {
-            url = "http://updates.example/kuwan/latest/kuwan.apk",
+            url = this.root + "kuwan.apk",
             file = Application.temporaryCachePath + "/kuwan.apk",
             onComplete = () =>
             {
