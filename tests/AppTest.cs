@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test builds a fresh scene with example/'s Scene, as the start does, and steps frames.
+/// </summary>
+public abstract class AppTest : IDisposable
+{
+    private readonly List<string> logs = new List<string>();
+    protected readonly string dataRoot = Path.Combine(Path.GetTempPath(), "mc-test-" + Guid.NewGuid().ToString("N"));
+    protected App app;
+
+    protected App Start(Scene.Options options = null)
+    {
+        options = options ?? new Scene.Options();
+        options.dataRoot = dataRoot;
+        app = Scene.Build(options);
+        Application.logMessageReceivedThreaded += (condition, stackTrace, type) =>
+        {
+            lock (logs) logs.Add(type == LogType.Log ? condition : type + ": " + condition);
+        };
+        Host.Step();
+        return app;
+    }
+
+    protected static void Wait(float seconds) => Host.Run(seconds);
+
+    protected static string Screen() => Host.Screen();
+
+    protected List<string> Logs
+    {
+        get { lock (logs) return logs.ToList(); }
+    }
+
+    protected bool Logged(string text) => Logs.Any(l => l.Contains(text));
+
+    protected void ClearLogs()
+    {
+        lock (logs) logs.Clear();
+    }
+
+    public virtual void Dispose()
+    {
+        try { Directory.Delete(dataRoot, true); } catch (IOException) { }
+    }
+}
