@@ -197,7 +197,7 @@ namespace com.vallanix.skeleton
         public string getMask(object activity)
         {
             UnicastIPAddressInformation a = FirstAddress();
-            return a == null ? "255.0.0.0" : a.IPv4Mask.ToString();
+            return a == null ? "255.255.255.0" : a.IPv4Mask.ToString();
         }
 
         static UnicastIPAddressInformation FirstAddress()
