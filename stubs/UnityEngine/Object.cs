@@ -125,8 +125,21 @@ namespace UnityEngine
             foreach (GameObject root in Engine.roots.ToList())
             {
                 if (root.destroyed || root.name != parts[0] || !root.activeSelf) continue;
-                Transform t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
-                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                GameObject found = FindActive(root.transform, parts, 1);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
+        /// <summary>The first active path match; a same-named inactive sibling does not hide an active one.</summary>
+        private static GameObject FindActive(Transform t, string[] parts, int i)
+        {
+            if (i == parts.Length) return t.gameObject;
+            foreach (Transform c in t.children)
+            {
+                if (c.gameObject.name != parts[i] || c.destroyed || !c.gameObject.activeSelf) continue;
+                GameObject found = FindActive(c, parts, i + 1);
+                if (found != null) return found;
             }
             return null;
         }
