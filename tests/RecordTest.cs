@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using NatCorder.Clocks;
+using NatCorder.Internal;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class RecordTest : AppTest
+{
+    const string Side = "App/UI/Canvas/Panel/Full/PlayingPanel1(Clone)/PlayingFragment_V(Clone)/content/side";
+    const string Gallery = "/storage/emulated/0/DCIM/Camera/酷玩";
+
+    readonly List<string> saved = new List<string>();
+
+    static string Time() => GameObject.Find(Side + "/recordCtrl/on/time").GetComponent<Text>().text;
+
+    /// <summary>The file the phone side was last asked to scan into the gallery.</summary>
+    string LastScanned()
+    {
+        string path = Logs.Last(l => l.StartsWith("Phone ScanGallery ")).Substring("Phone ScanGallery ".Length);
+        saved.Add(path);
+        return path;
+    }
+
+    [Fact]
+    public void RecordButtonsSaveRecordingsIntoTheGallery()
+    {
+        Start(new Scene.Options { test = true });
+        Host.TapGUI("Test1");
+        Wait(0.5f);
+        Host.Tap(Side + "/btn_record");
+        Assert.NotNull(GameObject.Find(Side + "/recordCtrl/of/btn"));
+        Assert.Null(GameObject.Find(Side + "/btn_record"));
+
+        Host.Tap(Side + "/recordCtrl/of/btn");
+        Host.Step();
+        Assert.Equal("00:00", Time());
+        Wait(1);
+        Assert.Equal("00:01", Time());
+        Wait(1);
+        Assert.Equal("00:02", Time());
+        Host.Tap(Side + "/recordCtrl/on/btn");
+        Host.Step();
+        Assert.True(Logged("StopRecord"));
+        string first = LastScanned();
+        Assert.Equal(Gallery, Path.GetDirectoryName(first));
+        Assert.Empty(Directory.GetFiles(Application.temporaryCachePath));
+        // A camera frame each of the 61 frames; the microphone's 48000 Hz mono, 1600 samples a frame.
+        string text = File.ReadAllText(first);
+        Assert.Contains("frames: 61 of 720x1280", text);
+        Assert.Contains("samples: " + 61 * 1600 + " at 48000 Hz", text);
+        Assert.NotNull(GameObject.Find(Side + "/recordCtrl/of/btn"));
+
+        Host.Tap(Side + "/recordCtrl/of/btn");
+        Wait(0.5f);
+        Host.Tap(Side + "/recordCtrl/on/btn");
+        Host.Step();
+        string second = LastScanned();
+        Assert.NotEqual(first, second);
+        Assert.Contains("frames: 15 of 720x1280", File.ReadAllText(second));
+        Assert.True(File.Exists(first));
+    }
+
+    [Fact]
+    public void RealtimeClockStandsStillWhilePaused()
+    {
+        Start();
+        RealtimeClock clock = new RealtimeClock();
+        clock.Paused = true;
+        long paused = clock.Timestamp;
+        Wait(1);
+        Assert.Equal(paused, clock.Timestamp);
+
+        Stopwatch sinceResume = Stopwatch.StartNew();
+        clock.Paused = false;
+        long now = clock.Timestamp;
+        while (now == paused && sinceResume.ElapsedMilliseconds < 1000) now = clock.Timestamp;
+        // It goes on from where it stopped: the paused second of frames is not counted.
+        Assert.InRange(now - paused, 1, sinceResume.Elapsed.Ticks * 100);
+    }
+
+    [Fact]
+    public void FixedIntervalClockTicksOneIntervalAtATime()
+    {
+        FixedIntervalClock auto = new FixedIntervalClock(30);
+        Assert.Equal(new long[] { 0, 33333333, 66666666 }, new[] { auto.Timestamp, auto.Timestamp, auto.Timestamp });
+
+        FixedIntervalClock manual = new FixedIntervalClock(0.5, false);
+        Assert.Equal(new long[] { 0, 0 }, new[] { manual.Timestamp, manual.Timestamp });
+        manual.Tick();
+        Assert.Equal(500000000, manual.Timestamp);
+    }
+
+    [Fact]
+    public void MainDispatcherRunsWorkOnTheMainLoopUntilDisposed()
+    {
+        Start();
+        MainDispatcher dispatcher = new MainDispatcher();
+        List<int> ran = new List<int>();
+        Thread other = new Thread(() => dispatcher.Dispatch(() => ran.Add(Thread.CurrentThread.ManagedThreadId)));
+        other.Start();
+        other.Join();
+        Assert.Empty(ran);
+        Host.Step();
+        Assert.Equal(new[] { Thread.CurrentThread.ManagedThreadId }, ran);
+
+        dispatcher.Dispose();
+        dispatcher.Dispatch(() => ran.Add(-1));
+        Host.Step();
+        dispatcher.Dispatch(() => ran.Add(-2));
+        Wait(0.2f);
+        Assert.Single(ran);
+        Assert.Null(GameObject.Find("NatCorderDispatcher"));
+    }
+
+    public override void Dispose()
+    {
+        foreach (string path in saved) File.Delete(path);
+        base.Dispose();
+    }
+}
