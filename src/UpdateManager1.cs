@@ -10,6 +10,11 @@ public class UpdateManager1
     public List<FileInfo> locals = new List<FileInfo>();
     public List<FileInfo> downloads = new List<FileInfo>();
 
+    /// <summary>
+    /// Root URL of the remote resources, where AssetBundles/files.txt and the listed files are.
+    /// </summary>
+    public string root = "/";
+
     public IEnumerator ResProcedure()
     {
         yield return InitLocalResManifest();
@@ -39,12 +44,13 @@ public class UpdateManager1
     {
         WWW www = new WWW(StreamingAssetsPathProtocol + StreamingAssetsPath + "/AssetBundles/files.txt");
         yield return www;
+        Directory.CreateDirectory(Application.persistentDataPath + "/AssetBundles");
         File.WriteAllText(Application.persistentDataPath + "/AssetBundles/files.txt", www.text);
     }
 
     public IEnumerator GetRemoteResManifest()
     {
-        UnityWebRequest req = new UnityWebRequest("/AssetBundles/files.txt");
+        UnityWebRequest req = UnityWebRequest.Get(root + "AssetBundles/files.txt");
         yield return req.SendWebRequest();
 
         string[] content = req.downloadHandler.text.Replace("\r", "").Split('\n');
@@ -102,8 +108,12 @@ public class UpdateManager1
     {
         while (downloads.Count > 0)
         {
-            UnityWebRequest req = new UnityWebRequest("/AssetBundles/files.txt");
+            var file = Application.persistentDataPath + "/AssetBundles/" + downloads[0].path;
+            UnityWebRequest req = UnityWebRequest.Get(root + "AssetBundles/" + downloads[0].path);
             yield return req.SendWebRequest();
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllBytes(file, req.downloadHandler.data);
+            downloads.RemoveAt(0);
         }
 
         yield return null;
