@@ -31,6 +31,13 @@ public abstract class AppTest : IDisposable
 
     protected static void Wait(float seconds) => Host.Run(seconds);
 
+    /// <summary>Taps an active Button or Toggle, then runs a frame.</summary>
+    protected static void Tap(string path)
+    {
+        Host.Tap(path);
+        Host.Step();
+    }
+
     protected static string Screen() => Host.Screen();
 
     protected List<string> Logs

@@ -11,12 +11,6 @@ public class DialogTest : AppTest
     const string Dialog = Main + "/dialog/DialogFragment(Clone)";
     const string Alert = "App/UI/Canvas/Panel/Popup/AlertPanel(Clone)";
 
-    static void Tap(string path)
-    {
-        Host.Tap(path);
-        Host.Step();
-    }
-
     static string Title() => GameObject.Find(Dialog + "/txt_title").GetComponent<UnityEngine.UI.Text>().text;
 
     static MainPanel2 Panel() => (MainPanel2)App.Ins.PanelMgr.shows.Single(p => p is MainPanel2);

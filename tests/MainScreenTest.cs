@@ -165,6 +165,31 @@ public class MainScreenTest : AppTest
         Assert.Equal(NetworkInterface.GetIsNetworkAvailable(), app.AndroidUtils.IsNetworkAvalible());
     }
 
+    [Fact]
+    public void PhoneCallsReachThePhoneSideAndServicesStop()
+    {
+        Start();
+        ImiUDPGameSearcherHelper.Instance().rotation = 3;
+        app.Phone.StartRecord();
+        Assert.True(ImiUDPGameSearcherHelper.Instance().recording);
+        app.Phone.StopRecord();
+        Assert.False(ImiUDPGameSearcherHelper.Instance().recording);
+        Assert.Equal(3, app.Phone.Rotation);
+        app.Phone.StartSearch255Only();
+        Assert.Equal("Phone StartSearch255Only", Logs.Last(l => l.StartsWith("Phone")));
+        // 10.0.0.0/30: two hosts, the ends dropped by default or kept when asked.
+        Assert.Equal(new[] { "10.0.0.1", "10.0.0.2" }, app.Phone.GetLocalAreaIPList("10.0.0.1", "255.255.255.252", true));
+        Assert.Equal(new[] { "10.0.0.0", "10.0.0.1", "10.0.0.2", "10.0.0.3" }, app.Phone.GetLocalAreaIPList("10.0.0.1", "255.255.255.252", true, false));
+        app.Phone.connected = true;
+        app.Phone.DisconnectProvider();
+        Assert.False(app.Phone.connected);
+
+        app.ServiceMgr.Stop<QuitChecker>();
+        Back();
+        Wait(0.1f);
+        Assert.DoesNotContain("Toast(Clone)", Screen());
+    }
+
     static void Back()
     {
         Host.KeyUp(KeyCode.Escape);

@@ -14,12 +14,6 @@ public class OlderScreensTest : AppTest
     const string Alert = "App/UI/Canvas/Panel/Popup/AlertPanel(Clone)/bg/";
     const string Devices = "App/UI/Canvas/Panel/Popup/DevicesPanel(Clone)/";
 
-    static void Tap(string path)
-    {
-        Host.Tap(path);
-        Host.Step();
-    }
-
     static void AddBox(string name, string ip, int port)
     {
         ImiUDPGameSearcherHelper.boxes.Add(new ImiUDPGameSearcherHelper.TvBox { name = name, package = "com.tv", ip = ip, port = port });
