@@ -9,7 +9,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; internal set; }
-        public byte[] bytes { get; internal set; }
     }
 
     public class Texture : Object
@@ -41,7 +40,6 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; internal set; }
-        public Rect rect => new Rect(0, 0, texture.width, texture.height);
     }
 
     /// <summary>Builds assets from files: the stand-in's loader for Resources and asset bundles.</summary>
@@ -58,7 +56,7 @@ namespace UnityEngine
                 case ".json":
                 case ".txt":
                 case ".bytes":
-                    asset = new TextAsset { text = System.Text.Encoding.UTF8.GetString(data), bytes = data };
+                    asset = new TextAsset { text = System.Text.Encoding.UTF8.GetString(data) };
                     break;
                 case ".png":
                     Texture2D tex = new Texture2D(ReadBigEndian(data, 16), ReadBigEndian(data, 20), TextureFormat.RGBA32, false, false);

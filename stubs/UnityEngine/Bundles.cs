@@ -118,7 +118,5 @@ namespace UnityEngine.SceneManagement
             Object.Destroy(root);
             return new AsyncOperation();
         }
-
-        public static bool IsLoaded(string sceneName) => scenes.ContainsKey(sceneName);
     }
 }

@@ -192,8 +192,6 @@ namespace UnityEngine
 
         public static void Quit() => Engine.Broadcast("OnApplicationQuit");
 
-        public static List<string> GuiDrawn => GUI.drawn.ToList();
-
         /// <summary>What is shown: the active objects under root with their texts, sprites, fill and toggles, then the IMGUI labels and buttons.</summary>
         public static string Screen(string root = "App/UI/Canvas")
         {
@@ -238,7 +236,7 @@ namespace UnityEngine
         internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public class Gyroscope
     {
@@ -277,7 +275,6 @@ namespace UnityEngine
         private static readonly object sync = new object();
 
         public static void Log(object message) => Write(LogType.Log, message?.ToString() ?? "Null", "");
-        public static void LogWarning(object message) => Write(LogType.Warning, message?.ToString() ?? "Null", "");
         public static void LogError(object message) => Write(LogType.Error, message?.ToString() ?? "Null", "");
         public static void LogException(Exception exception) =>
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");

@@ -284,7 +284,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() { foreach (Coroutine c in Engine.coroutines) if (c.owner == this) c.done = true; }
     }
 
     public class YieldInstruction { }
@@ -318,7 +317,6 @@ namespace UnityEngine
     {
         internal int doneFrame = Time.frameCount + 1;
         public virtual bool isDone => Time.frameCount >= doneFrame;
-        public float progress => isDone ? 1f : 0f;
     }
 
     public sealed class Coroutine : YieldInstruction

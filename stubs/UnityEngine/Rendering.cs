@@ -21,8 +21,6 @@ namespace UnityEngine
     {
         public static RenderTexture active;
         public int depth;
-        /// <summary>How many times a camera rendered into it.</summary>
-        public int renderCount;
 
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
         public RenderTexture(RenderTextureDescriptor desc) : this(desc.width, desc.height, desc.depthBufferBits) { }
@@ -56,7 +54,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public RenderTexture targetTexture;
-        public void Render() { if (targetTexture != null) targetTexture.renderCount++; }
+        public void Render() { }
     }
 
     public class Renderer : Component

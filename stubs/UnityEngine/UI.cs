@@ -91,10 +91,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ToggleGroup : Behaviour
-    {
-        public bool allowSwitchOff;
-    }
+    public class ToggleGroup : Behaviour { }
 
     /// <summary>A toggle under a ToggleGroup turns the group's others off, and can't be tapped off.</summary>
     public class Toggle : Behaviour, IPointerClickHandler
@@ -128,7 +125,7 @@ namespace UnityEngine.UI
         public void OnPointerClick(PointerEventData eventData)
         {
             if (!isActiveAndEnabled) return;
-            if (on && group != null && !group.allowSwitchOff) return;
+            if (on && group != null) return;
             isOn = !on;
         }
 
