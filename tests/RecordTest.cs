@@ -49,10 +49,10 @@ public class RecordTest : AppTest
         string first = LastScanned();
         Assert.Equal(Gallery, Path.GetDirectoryName(first));
         Assert.Empty(Directory.GetFiles(Application.temporaryCachePath));
-        // A camera frame each of the 61 frames; the microphone's 48000 Hz mono, 1600 samples a frame.
+        // A camera frame each of the 61 frames; the microphone's 48000 Hz mono on two speakers, 1600 samples a frame each.
         string text = File.ReadAllText(first);
         Assert.Contains("frames: 61 of 720x1280", text);
-        Assert.Contains("samples: " + 61 * 1600 + " at 48000 Hz", text);
+        Assert.Contains("samples: " + 61 * 1600 * 2 + " at 48000 Hz, 2 channels", text);
         Assert.NotNull(GameObject.Find(Side + "/recordCtrl/of/btn"));
 
         Host.Tap(Side + "/recordCtrl/of/btn");

@@ -43,13 +43,23 @@ namespace NatCorder.Inputs
                     count += clip.samples; // the looping clip wrapped
                 if (count == 0)
                     return;
-                var buffer = new float[count * clip.channels];
+                var played = new float[count * clip.channels];
                 int head = Math.Min(count, clip.samples - position);
-                Read(clip, position, head, buffer, 0);
+                Read(clip, position, head, played, 0);
                 if (head < count)
-                    Read(clip, 0, count - head, buffer, head * clip.channels);
+                    Read(clip, 0, count - head, played, head * clip.channels);
                 position = now;
-                recorder.CommitSamples(buffer, clock.Timestamp);
+                recorder.CommitSamples(ToSpeakers(played, clip.channels), clock.Timestamp);
+            }
+
+            // What the source plays comes out on the speakers' channels, as Unity's audio filter gets it.
+            private static float[] ToSpeakers(float[] played, int channels)
+            {
+                int speakers = (int)AudioSettings.speakerMode;
+                var buffer = new float[played.Length / channels * speakers];
+                for (int i = 0; i < buffer.Length; i++)
+                    buffer[i] = played[i / speakers * channels + Math.Min(i % speakers, channels - 1)];
+                return buffer;
             }
 
             private static void Read(AudioClip clip, int offset, int count, float[] buffer, int index)
