@@ -1,7 +1,4 @@
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
+using System.Threading;
 using com.vallanix.skeleton;
 using UnityEngine;
 using UnityEngine.UI;
@@ -122,27 +119,19 @@ public class OlderScreensTest : AppTest
     }
 
     [Fact]
-    public async System.Threading.Tasks.Task MainPanel1OverlayWaitsForTheUpdateCheckAndItsGalleryButtonOpensTheGallery()
+    public void MainPanel1OverlayWaitsForTheUpdateCheckAndItsGalleryButtonOpensTheGallery()
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        using HttpListener server = new HttpListener();
-        server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-        server.Start();
-        Task<HttpListenerContext> request = server.GetContextAsync();
+        using ManualResetEventSlim answer = new ManualResetEventSlim();
+        using LocalServer server = new LocalServer { handle = c => { answer.Wait(10000); return false; } }.Start();
+        server.Write("version.txt", "1");
 
-        Start(new Scene.Options { update = true, version = 1, server = "http://127.0.0.1:" + port + "/" });
+        Start(new Scene.Options { update = true, version = 1, server = server.root });
         app.PanelMgr.Show<MainPanel1>();
         Host.Step();
         Assert.NotNull(GameObject.Find(Full + "MainPanel1(Clone)/block"));
 
         // The server answers the same version: the check is done and the overlay goes.
-        HttpListenerResponse response = (await request.WaitAsync(System.TimeSpan.FromSeconds(10))).Response;
-        byte[] body = Encoding.UTF8.GetBytes("1");
-        response.OutputStream.Write(body, 0, body.Length);
-        response.Close();
+        answer.Set();
         for (int i = 0; i < 100000 && !app.UpdateMgr.done; i++) Host.Step();
         Host.Step();
         Assert.Null(GameObject.Find(Full + "MainPanel1(Clone)/block"));
