@@ -49,7 +49,6 @@ namespace com.vallanix.skeleton
             instance.found.Clear();
             instance.rotation = 0;
             instance.recording = false;
-            instance.scanned.Clear();
         }
 
         /// <summary>The TV side calls a listener method by name, e.g. TvCall("onError", 2, "lost").</summary>
@@ -70,7 +69,6 @@ namespace com.vallanix.skeleton
 
         public int rotation;
         public bool recording;
-        public List<string> scanned = new List<string>();
 
         public void Start(object activity, AndroidJavaProxy listener)
         {
@@ -167,7 +165,6 @@ namespace com.vallanix.skeleton
 
         public void ScanGallery(object activity, string path)
         {
-            scanned.Add(path);
             Debug.Log("Phone ScanGallery " + path);
         }
 
