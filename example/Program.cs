@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
 using com.vallanix.skeleton;
 using UnityEngine;
 
@@ -51,6 +52,20 @@ public static class Program
 
     static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
+    /// <summary>The image size and orientation of the last pose; pose none keeps them.</summary>
+    static int poseWidth, poseHeight, poseOrientation;
+
+    /// <summary>Runs frames as a player would: a frame time of the wall clock passes with each.</summary>
+    static void Wait(float seconds)
+    {
+        int frames = (int)Math.Round(seconds / Host.FrameTime);
+        for (int i = 0; i < frames && !Host.quitRequested; i++)
+        {
+            Host.Step();
+            Thread.Sleep(TimeSpan.FromSeconds(Host.FrameTime));
+        }
+    }
+
     static void Run(string line)
     {
         string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -58,7 +73,7 @@ public static class Program
         string rest = line.Substring(w[0].Length).Trim();
         switch (w[0])
         {
-            case "wait": Host.Run(F(w[1])); break;
+            case "wait": Wait(F(w[1])); break;
             case "tap": Host.Tap(rest); Host.Step(); break;
             case "back": Host.KeyUp(KeyCode.Escape); Host.Step(); break;
             case "gravity": Host.SetGravity(F(w[1]), F(w[2])); Host.Step(); break;
@@ -84,12 +99,14 @@ public static class Program
                 Host.Step();
                 break;
             case "pose":
-                if (w[1] == "none") Scene.SetPose(0, new float[0], 0, 0, 0);
-                else
+                if (w[1] != "none")
                 {
-                    float[] points = w.Skip(4).Select(F).ToArray();
-                    Scene.SetPose(points.Length / 28, points, int.Parse(w[1]), int.Parse(w[2]), int.Parse(w[3]));
+                    poseWidth = int.Parse(w[1]);
+                    poseHeight = int.Parse(w[2]);
+                    poseOrientation = int.Parse(w[3]);
                 }
+                float[] points = w.Skip(4).Select(F).ToArray();
+                Scene.SetPose(points.Length / 28, points, poseWidth, poseHeight, poseOrientation);
                 break;
             default: throw new ArgumentException("unknown command " + w[0]);
         }

@@ -24,7 +24,8 @@ public static class Scene
 
     public static App Build(Options options)
     {
-        Host.Reset(options.dataRoot ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "motion-camera"));
+        string dataRoot = options.dataRoot ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "motion-camera");
+        Host.Reset(dataRoot);
         ImiUDPGameSearcherHelper.Reset();
         SetPose(0, new float[0], 0, 0, 0);
 
@@ -53,6 +54,7 @@ public static class Scene
         component.assetBundle = options.assetBundle;
         component.channelId = options.channelId;
         if (options.server != null) component.UpdateMgr.root = options.server;
+        component.Replay.gallery = System.IO.Path.GetFullPath(System.IO.Path.Combine(dataRoot, "DCIM/Camera/酷玩"));
         return component;
     }
 

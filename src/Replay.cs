@@ -26,6 +26,11 @@ public class Replay
     private Camera camera;
     private bool isRecording;
 
+    /// <summary>
+    /// 相册目录，录制的视频拷贝到这里
+    /// </summary>
+    public string gallery = "/storage/emulated/0/DCIM/Camera/酷玩";
+
     private void OnReplay(string path)
     {
         Debug.Log("Saved recording to: " + path);
@@ -33,7 +38,7 @@ public class Replay
         try
         {
             // 拷贝到已有相册
-            string dst = "/storage/emulated/0/DCIM/Camera/酷玩";
+            string dst = gallery;
 
             if (!Directory.Exists(dst))
             {

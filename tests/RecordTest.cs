@@ -12,19 +12,11 @@ using Xunit;
 public class RecordTest : AppTest
 {
     const string Side = "App/UI/Canvas/Panel/Full/PlayingPanel1(Clone)/PlayingFragment_V(Clone)/content/side";
-    const string Gallery = "/storage/emulated/0/DCIM/Camera/酷玩";
-
-    readonly List<string> saved = new List<string>();
 
     static string Time() => GameObject.Find(Side + "/recordCtrl/on/time").GetComponent<Text>().text;
 
     /// <summary>The file the phone side was last asked to scan into the gallery.</summary>
-    string LastScanned()
-    {
-        string path = Logs.Last(l => l.StartsWith("Phone ScanGallery ")).Substring("Phone ScanGallery ".Length);
-        saved.Add(path);
-        return path;
-    }
+    string LastScanned() => Logs.Last(l => l.StartsWith("Phone ScanGallery ")).Substring("Phone ScanGallery ".Length);
 
     [Fact]
     public void RecordButtonsSaveRecordingsIntoTheGallery()
@@ -47,7 +39,7 @@ public class RecordTest : AppTest
         Host.Step();
         Assert.True(Logged("StopRecord"));
         string first = LastScanned();
-        Assert.Equal(Gallery, Path.GetDirectoryName(first));
+        Assert.Equal(Path.Combine(dataRoot, "DCIM/Camera/酷玩"), Path.GetDirectoryName(first));
         Assert.Empty(Directory.GetFiles(Application.temporaryCachePath));
         // A camera frame each of the 61 frames; the microphone's 48000 Hz mono on two speakers, 1600 samples a frame each.
         string text = File.ReadAllText(first);
@@ -115,11 +107,5 @@ public class RecordTest : AppTest
         Wait(0.2f);
         Assert.Single(ran);
         Assert.Null(GameObject.Find("NatCorderDispatcher"));
-    }
-
-    public override void Dispose()
-    {
-        foreach (string path in saved) File.Delete(path);
-        base.Dispose();
     }
 }
