@@ -38,6 +38,7 @@ public class PlayingPanel : BasePanel
         App.Ins.PlayerMgr.Start();
         App.Ins.PlayerRenderer.Start();
         App.Ins.PlayerRenderer.SetDraw(transform.Find("RawImage").GetComponent<RawImage>());
+        App.Ins.Msg.Add<int>(ImiPhoneMsg.Calorie.ToString(), OnCalorie);
         // Keeps the screen awake during play; OnHide restores the system setting.
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
         // Rotations 1 and 3 turn the content 180 degrees apart; other rotations leave the last
@@ -52,6 +53,11 @@ public class PlayingPanel : BasePanel
                 break;
             default: break;
         }
+    }
+
+    void OnCalorie(int calorie)
+    {
+        calorieTxt.text = calorie.ToString();
     }
 
     public override void OnUpdate()
@@ -92,6 +98,7 @@ public class PlayingPanel : BasePanel
         App.Ins.PlayerMgr.Stop();
         App.Ins.PlayerRenderer.Stop();
         App.Ins.PlayerRenderer.SetDraw(null);
+        App.Ins.Msg.Remove<int>(ImiPhoneMsg.Calorie.ToString(), OnCalorie);
         // Also drops the provider connection, so leaving this panel ends the session.
         App.Ins.Phone.DisconnectProvider();
         Screen.sleepTimeout = SleepTimeout.SystemSetting;

@@ -155,11 +155,21 @@ public class OlderScreensTest : AppTest
     }
 
     [Fact]
-    public void PlayingPanelBackReturnsToMainPanel()
+    public void PlayingPanelShowsTheCalorieAndBackReturnsToMainPanel()
     {
         StartOn<PlayingPanel>();
-        Assert.NotNull(GameObject.Find(Full + "PlayingPanel(Clone)/content"));
+        Text calorie = GameObject.Find(Full + "PlayingPanel(Clone)/content/txt_calorie").GetComponent<Text>();
+        ImiUDPGameSearcherHelper.TvCall("onCalorie", 120);
+        Host.Step();
+        Assert.Equal("120", calorie.text);
+        ImiUDPGameSearcherHelper.TvCall("onCalorie", 135);
+        Host.Step();
+        Assert.Equal("135", calorie.text);
         Tap(Full + "PlayingPanel(Clone)/content/btn_back");
+        ImiUDPGameSearcherHelper.TvCall("onCalorie", 150);
+        Host.Step();
+        Assert.Equal("135", calorie.text);
+        Assert.DoesNotContain(Logs, l => l.StartsWith("Error") || l.StartsWith("Exception"));
 
         Assert.IsType<MainPanel>(Assert.Single(app.PanelMgr.shows));
         Assert.Null(GameObject.Find(Full + "PlayingPanel(Clone)"));
