@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -39,6 +40,18 @@ public abstract class AppTest : IDisposable
     }
 
     protected static string Screen() => Host.Screen();
+
+    /// <summary>Steps frames until the condition holds; servers and loads answer in real time, so the bound is 10 s of it.</summary>
+    protected static bool StepUntil(Func<bool> condition)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (clock.Elapsed.TotalSeconds > 10) return false;
+            Host.Step();
+        }
+        return true;
+    }
 
     protected List<string> Logs
     {

@@ -33,11 +33,6 @@ public class BundleTest : AppTest
         return Start(new Scene.Options { assetBundle = true });
     }
 
-    static void StepUntil(Func<bool> condition)
-    {
-        for (int i = 0; i < 10 && !condition(); i++) Host.Step();
-    }
-
     [Fact]
     public void StartsOverBundlesShowingTheSameScreen()
     {
@@ -138,7 +133,7 @@ public class BundleTest : AppTest
             bool ended = false;
             app.StartCoroutine(Run(update.ResProcedure(), () => ended = true));
 
-            Assert.True(UpdateTest.StepUntil(() => ended));
+            Assert.True(StepUntil(() => ended));
             string dir = Application.persistentDataPath + "/AssetBundles/";
             Assert.Equal("new common", File.ReadAllText(dir + "common"));
             Assert.Equal("new a", File.ReadAllText(dir + A));

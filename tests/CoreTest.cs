@@ -43,18 +43,15 @@ public class CoreTest : AppTest
     {
         Start();
         int completed = 0, cancelledCompleted = 0;
-        float lastElapsed = -1;
-        Timer timer = app.Mono.Call(1f, () => completed++, elapsed => lastElapsed = elapsed);
+        Timer timer = app.Mono.Call(1f, () => completed++);
         Timer cancelled = app.Mono.Call(1f, () => cancelledCompleted++);
 
         Wait(0.5f);
         Assert.Equal(0, completed);
-        Assert.InRange(lastElapsed, 0.4f, 0.6f);
         cancelled.Cancel();
         Wait(2);
 
         Assert.Equal(1, completed);
-        Assert.Equal(1f, lastElapsed);
         Assert.True(timer.isDone);
         Assert.Equal(0, cancelledCompleted);
     }

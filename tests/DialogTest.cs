@@ -54,7 +54,7 @@ public class DialogTest : AppTest
         Assert.False(Logged("\"KW_Key_WIFIConnect\":\"未连接\""));
         Assert.Contains("txt_content text=\"退出酷玩并关闭电视端热舞型动重启尝试连接\"", Screen());
 
-        Host.Tap(Dialog + "/btn");
+        Tap(Dialog + "/btn");
         Assert.True(Host.quitRequested);
         Assert.True(Logged("Phone Quit"));
         Assert.True(Logged("KW_Event_Step4_NetLinePlugChecked {\"KW_Key_ButtonClick\":\"重启对话框确认按钮\"}"));
@@ -111,25 +111,30 @@ public class DialogTest : AppTest
         Assert.True(Logged("KW_Event_Main {\"KW_Key_ButtonClick\":\"相册按钮\"}"));
     }
 
+    /// <summary>The TV side calls with the phone turned sideways: the 连接异常 alert turned by turn degrees; its button leaves MainPanel2 alone.</summary>
+    void AlertAfterTvCall(float turn, string method, params object[] args)
+    {
+        Host.SetGravity(1, 0);
+        Host.Step();
+        ImiUDPGameSearcherHelper.TvCall(method, args);
+        Host.Step();
+
+        Assert.Contains("AlertPanel(Clone)/bg/txt_title text=\"连接异常\"", Screen());
+        Assert.Equal(turn, GameObject.Find(Alert + "/bg").transform.localEulerAngles.z);
+        ClearLogs();
+        Tap(Alert + "/bg/btn_center");
+        Assert.IsType<MainPanel2>(Assert.Single(App.Ins.PanelMgr.shows));
+        Assert.Null(GameObject.Find(Alert));
+    }
+
     [Fact]
     public void ErrorAlertRestartsThePhoneSideAndShowsTheMainScreenAlone()
     {
         Start();
         Wait(1);
-        Host.SetGravity(1, 0);
-        Host.Step();
-        ImiUDPGameSearcherHelper.TvCall("onError", 2, "lost");
-        Host.Step();
-
-        Assert.Contains("AlertPanel(Clone)/bg/txt_title text=\"连接异常\"", Screen());
         // Not playing: upright (Vertical), so the landscape rotation does not turn it.
-        Assert.Equal(0f, GameObject.Find(Alert + "/bg").transform.localEulerAngles.z);
-        ClearLogs();
-        Tap(Alert + "/bg/btn_center");
-
+        AlertAfterTvCall(0, "onError", 2, "lost");
         Assert.True(Logged("Phone Start"));
-        Assert.IsType<MainPanel2>(Assert.Single(App.Ins.PanelMgr.shows));
-        Assert.Null(GameObject.Find(Alert));
         Assert.NotNull(GameObject.Find(Connect));
     }
 
@@ -141,19 +146,8 @@ public class DialogTest : AppTest
         Wait(2);
         Tap(Connect);
         Assert.Contains(App.Ins.PanelMgr.shows, p => p is PlayingPanel1);
-        Host.SetGravity(1, 0);
-        Host.Step();
-        ImiUDPGameSearcherHelper.TvCall("onDisconnect");
-        Host.Step();
-
-        Assert.Contains("AlertPanel(Clone)/bg/txt_title text=\"连接异常\"", Screen());
         // Playing: sideways (Horizontal), so rotation 1 turns it by 90 degrees.
-        Assert.Equal(90f, GameObject.Find(Alert + "/bg").transform.localEulerAngles.z);
-        ClearLogs();
-        Tap(Alert + "/bg/btn_center");
-
+        AlertAfterTvCall(90, "onDisconnect");
         Assert.False(Logged("Phone Start"));
-        Assert.IsType<MainPanel2>(Assert.Single(App.Ins.PanelMgr.shows));
-        Assert.Null(GameObject.Find(Alert));
     }
 }

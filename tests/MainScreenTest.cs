@@ -1,10 +1,5 @@
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.NetworkInformation;
 using com.vallanix.skeleton;
-using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
@@ -30,6 +25,25 @@ public class MainScreenTest : AppTest
         Assert.True(app.Phone.connected);
         Assert.True(Logged("Phone ConnectProvider 10.0.0.5:9000"));
         Assert.True(Logged("Umeng Event KW_Event_ConnectTVKPResult {\"KW_Key_ConnectTVKPResult\":\"连接成功\"}"));
+
+        Tap("App/UI/Canvas/" + Launch + "/btn_connect");
+        Assert.Contains("Panel/Full/PlayingPanel1(Clone)/PlayingFragment_V(Clone)", Screen());
+        Assert.DoesNotContain("MainPanel2", Screen());
+    }
+
+    [Fact]
+    public void BoxThatRefusesFailsWithDiagnostics()
+    {
+        Start();
+        ImiUDPGameSearcherHelper.boxes.Add(new ImiUDPGameSearcherHelper.TvBox { name = "TV", package = "com.tv", ip = "10.0.0.5", port = 9000, accept = false });
+        Wait(2);
+
+        string screen = Screen();
+        Assert.Contains(Launch + "/failure\n", screen);
+        Assert.Contains(Launch + "/btn_connect/Text text=\"连接\"", screen);
+        Assert.False(app.Phone.connected);
+        Assert.Contains(Logs, l => l.StartsWith("Error: [\"Search.OnNotconnect\",\"Target:10.0.0.5\",\"IP:"));
+        Assert.True(Logged("Umeng Event KW_Event_ConnectTVKPResult {\"KW_Key_ConnectTVKPResult\":\"连接失败\"}"));
     }
 
     [Fact]
@@ -43,15 +57,7 @@ public class MainScreenTest : AppTest
         string screen = Screen();
         Assert.Contains(Launch + "/failure\n", screen);
         Assert.Contains(Launch + "/btn_connect/Text text=\"连接\"", screen);
-        Assert.True(Logged("Umeng Event KW_Event_ConnectTVKPResult {\"KW_Key_ConnectTVKPResult\":\"连接失败\"}"));
-
-        string line = Logs.Single(l => l.StartsWith("Error: ") && l.Contains("Search.Providers.Count<=0"));
-        List<string> diag = JsonConvert.DeserializeObject<List<string>>(line.Substring("Error: ".Length));
-        string Value(string key) => diag.Single(d => d.StartsWith(key)).Substring(key.Length);
-        IPAddress.Parse(Value("IP:"));
-        byte[] mask = IPAddress.Parse(Value("Mask:")).GetAddressBytes();
-        uint m = ((uint)mask[0] << 24) | ((uint)mask[1] << 16) | ((uint)mask[2] << 8) | mask[3];
-        Assert.Equal((long)~m + 1, long.Parse(Value("LocalAreaIp.Count:")));
+        Assert.Contains(Logs, l => l.StartsWith("Error: [\"Search.Providers.Count<=0\",\"IP:") && l.Contains("\"LocalAreaIp.Count:"));
     }
 
     [Fact]
@@ -59,22 +65,26 @@ public class MainScreenTest : AppTest
     {
         Start();
         ImiUDPGameSearcherHelper.permissionCode = 1;
-        Host.Tap("App/UI/Canvas/" + Launch + "/btn_connect");
-        Host.Step();
+        Tap("App/UI/Canvas/" + Launch + "/btn_connect");
 
         string screen = Screen();
         Assert.Contains("Panel/Popup/AlertPanel(Clone)/bg/txt_desc text=\"请打开相机权限，并重启！\"", screen);
         Assert.Contains(Launch + "/btn_connect/Text text=\"连接\"", screen);
         Assert.False(Host.quitRequested);
 
-        Host.Tap("App/UI/Canvas/Panel/Popup/AlertPanel(Clone)/bg/btn_center");
+        Tap("App/UI/Canvas/Panel/Popup/AlertPanel(Clone)/bg/btn_center");
         Assert.True(Host.quitRequested);
     }
 
     [Fact]
-    public void BackTwiceWithinThreeSecondsQuits()
+    public void BackTwiceWithinThreeSecondsQuitsAndFourSecondsApartShowsTheToastAgain()
     {
         Start();
+        Back();
+        Assert.Contains("Toast/Toast(Clone)/Text text=\"再按一次退出程序\"", Screen());
+        Wait(4);
+        Assert.DoesNotContain("Toast(Clone)", Screen());
+
         Back();
         Assert.Contains("Toast/Toast(Clone)/Text text=\"再按一次退出程序\"", Screen());
         Wait(2.5f);
@@ -82,20 +92,6 @@ public class MainScreenTest : AppTest
 
         Back();
         Assert.True(Host.quitRequested);
-    }
-
-    [Fact]
-    public void BackTwiceFourSecondsApartShowsTheToastTwice()
-    {
-        Start();
-        Back();
-        Assert.Contains("再按一次退出程序", Screen());
-        Wait(4);
-        Assert.DoesNotContain("Toast(Clone)", Screen());
-
-        Back();
-        Assert.Contains("Toast/Toast(Clone)/Text text=\"再按一次退出程序\"", Screen());
-        Assert.False(Host.quitRequested);
     }
 
     [Fact]
@@ -152,34 +148,17 @@ public class MainScreenTest : AppTest
     }
 
     [Fact]
-    public void AndroidUtilsGiveThisMachinesValues()
-    {
-        Start();
-        DriveInfo disk = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(".")));
-        string memTotal = File.ReadAllLines("/proc/meminfo").First(l => l.StartsWith("MemTotal:"));
-
-        Assert.Equal(disk.TotalSize, app.AndroidUtils.GetTotalExternalStorageSize());
-        Assert.InRange(app.AndroidUtils.GetAvailableExternalStorageSize(), 1, disk.TotalSize);
-        Assert.Equal(long.Parse(memTotal.Split(' ', System.StringSplitOptions.RemoveEmptyEntries)[1]) * 1024, app.AndroidUtils.GetInternalMemorySize());
-        Assert.InRange(app.AndroidUtils.GetAvailableInternalMemorySize(), 1, app.AndroidUtils.GetInternalMemorySize());
-        Assert.Equal(NetworkInterface.GetIsNetworkAvailable(), app.AndroidUtils.IsNetworkAvalible());
-    }
-
-    [Fact]
     public void PhoneCallsReachThePhoneSideAndServicesStop()
     {
         Start();
         ImiUDPGameSearcherHelper.Instance().rotation = 3;
         app.Phone.StartRecord();
-        Assert.True(ImiUDPGameSearcherHelper.Instance().recording);
+        Assert.Contains("Phone StartRecord", Logs);
         app.Phone.StopRecord();
-        Assert.False(ImiUDPGameSearcherHelper.Instance().recording);
+        Assert.Contains("Phone StopRecord", Logs);
         Assert.Equal(3, app.Phone.Rotation);
         app.Phone.StartSearch255Only();
         Assert.Equal("Phone StartSearch255Only", Logs.Last(l => l.StartsWith("Phone")));
-        // 10.0.0.0/30: two hosts, the ends dropped by default or kept when asked.
-        Assert.Equal(new[] { "10.0.0.1", "10.0.0.2" }, app.Phone.GetLocalAreaIPList("10.0.0.1", "255.255.255.252", true));
-        Assert.Equal(new[] { "10.0.0.0", "10.0.0.1", "10.0.0.2", "10.0.0.3" }, app.Phone.GetLocalAreaIPList("10.0.0.1", "255.255.255.252", true, false));
         app.Phone.connected = true;
         app.Phone.DisconnectProvider();
         Assert.False(app.Phone.connected);

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading;
 using com.vallanix.skeleton;
 using UnityEngine;
@@ -63,11 +64,11 @@ public class OlderScreensTest : AppTest
         Tap(Full + "MainPanel(Clone)/btn_camera");
         Wait(3);
 
-        Transform content = GameObject.Find(Devices + "sv_devices/Viewport/Content").transform;
-        Assert.Equal(2, content.childCount);
-        Assert.Equal("Living 10.0.0.5:9000", content.GetChild(0).Find("Text").GetComponent<Text>().text);
-        Assert.Equal("Bedroom 10.0.0.6:9001", content.GetChild(1).Find("Text").GetComponent<Text>().text);
-        content.GetChild(1).GetComponent<Button>().onClick.Invoke();
+        Transform[] rows = GameObject.Find(Devices + "sv_devices/Viewport/Content").transform.Cast<Transform>().ToArray();
+        Assert.Equal(2, rows.Length);
+        Assert.Equal("Living 10.0.0.5:9000", rows[0].Find("Text").GetComponent<Text>().text);
+        Assert.Equal("Bedroom 10.0.0.6:9001", rows[1].Find("Text").GetComponent<Text>().text);
+        rows[1].GetComponent<Button>().onClick.Invoke();
         Host.Step();
 
         Assert.True(Logged("Phone ConnectProvider 10.0.0.6:9001"));
@@ -132,7 +133,7 @@ public class OlderScreensTest : AppTest
 
         // The server answers the same version: the check is done and the overlay goes.
         answer.Set();
-        for (int i = 0; i < 100000 && !app.UpdateMgr.done; i++) Host.Step();
+        Assert.True(StepUntil(() => app.UpdateMgr.done));
         Host.Step();
         Assert.Null(GameObject.Find(Full + "MainPanel1(Clone)/block"));
 

@@ -91,8 +91,7 @@ public class PlayTest : AppTest
         Assert.False(GameObject.Find(Panel).transform.Find("PlayingFragment_V(Clone)").gameObject.activeSelf);
         Assert.NotNull(GameObject.Find(Panel + "/PlayingFragment_H(Clone)/content/side/btn_record"));
 
-        Host.Tap(Panel + "/PlayingFragment_H(Clone)/content/btn_back");
-        Host.Step();
+        Tap(Panel + "/PlayingFragment_H(Clone)/content/btn_back");
         Assert.Contains("Panel/Full/MainPanel2(Clone)/dialog/LaunchFragment(Clone)", Screen());
         Assert.DoesNotContain("PlayingPanel1", Screen());
         Assert.True(Logged("Umeng Event KW_Event_Gaming {\"KW_Key_UseTime\":\"少于1分钟\"}"));
@@ -125,19 +124,6 @@ public class PlayTest : AppTest
         Assert.Equal(2, Cells().Count);
         Cells()[0].onClick.Invoke();
         Assert.All(Effects("Skeleton"), s => Assert.Equal("bone_1", s.GetComponent<LineRenderer>().material.mainTexture.name));
-    }
-
-    [Fact]
-    public void ConnectButtonOpensThePlayScreenOnceConnected()
-    {
-        Start();
-        ImiUDPGameSearcherHelper.boxes.Add(new ImiUDPGameSearcherHelper.TvBox { name = "TV", package = "com.tv", ip = "10.0.0.5", port = 9000, accept = true });
-        Wait(2);
-        Assert.Contains("LaunchFragment(Clone)/btn_connect/Text text=\"启动\"", Screen());
-        Host.Tap("App/UI/Canvas/Panel/Full/MainPanel2(Clone)/dialog/LaunchFragment(Clone)/btn_connect");
-        Host.Step();
-        Assert.Contains("Panel/Full/PlayingPanel1(Clone)/PlayingFragment_V(Clone)", Screen());
-        Assert.DoesNotContain("MainPanel2", Screen());
     }
 
     [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -86,18 +85,6 @@ public class UpdateTest : AppTest
     const string Main = "App/UI/Canvas/Panel/Full/MainPanel2(Clone)/";
     readonly LocalServer server = new LocalServer();
 
-    /// <summary>Steps frames until the condition holds; the server answers in real time, so the bound is 10 s of it.</summary>
-    public static bool StepUntil(Func<bool> condition)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (!condition())
-        {
-            if (clock.Elapsed.TotalSeconds > 10) return false;
-            Host.Step();
-        }
-        return true;
-    }
-
     static bool Shown(string path) => GameObject.Find(path) != null;
 
     static string Text(string path) => GameObject.Find(path).GetComponent<UnityEngine.UI.Text>().text;
@@ -157,7 +144,7 @@ public class UpdateTest : AppTest
         Assert.False(Shown(Download + "progress"));
         Assert.False(Shown(Download + "btn_install"));
 
-        Host.Tap(Download + "btn_update");
+        Tap(Download + "btn_update");
         Assert.False(Shown(Download + "btn_update"));
         Assert.True(StepUntil(() => Text(Download + "progress/txt_progress") == "50%"));
         Assert.Equal(0.5f, GameObject.Find(Download + "progress/img_progress").GetComponent<UnityEngine.UI.Image>().fillAmount);
@@ -168,7 +155,7 @@ public class UpdateTest : AppTest
         Assert.True(StepUntil(() => Shown(Download + "btn_install")));
         Assert.False(Shown(Download + "progress"));
 
-        Host.Tap(Download + "btn_install");
+        Tap(Download + "btn_install");
         Assert.True(Logged("Phone installApk " + Application.temporaryCachePath + "/kuwan.apk " + apk.Length + " bytes"));
         Assert.Equal(apk, File.ReadAllBytes(Application.temporaryCachePath + "/kuwan.apk"));
     }
@@ -184,7 +171,7 @@ public class UpdateTest : AppTest
         Assert.True(Shown(Main + "block"));
 
         server.Start();
-        Host.Tap(Alert + "btn_center");
+        Tap(Alert + "btn_center");
         Assert.False(Shown(Popup + "AlertPanel(Clone)"));
         Assert.True(StepUntil(() => !Shown(Main + "block")));
         Assert.True(Logged("Update NoVersion"));
@@ -195,13 +182,13 @@ public class UpdateTest : AppTest
     {
         StartUpdate(2);
         Assert.True(StepUntil(() => Shown(Download + "btn_update")));
-        Host.Tap(Download + "btn_update");
+        Tap(Download + "btn_update");
         Assert.True(StepUntil(() => Shown(Alert + "txt_title")));
         Assert.Equal("下载异常", Text(Alert + "txt_title"));
         Assert.True(Logged("Download Error : Head"));
 
         server.Write("kuwan.apk", new byte[1000]);
-        Host.Tap(Alert + "btn_center");
+        Tap(Alert + "btn_center");
         Assert.True(StepUntil(() => Shown(Download + "btn_install")));
         Assert.Equal(1000, new System.IO.FileInfo(Application.temporaryCachePath + "/kuwan.apk").Length);
         Assert.Single(server.requests.FindAll(r => r == "GET /version.txt"));
@@ -216,8 +203,7 @@ public class UpdateTest : AppTest
         Assert.True(Shown(Main + "block"));
         Assert.False(Logged("Phone StartSearch"));
 
-        Host.Tap(Download + "bg/btn_close");
-        Host.Step();
+        Tap(Download + "bg/btn_close");
         Assert.False(Shown(Download));
         Assert.False(Shown(Main + "block"));
         Assert.Equal("连接中", Text(Main + "dialog/LaunchFragment(Clone)/btn_connect/Text"));

@@ -48,7 +48,6 @@ namespace com.vallanix.skeleton
             instance.searching = false;
             instance.found.Clear();
             instance.rotation = 0;
-            instance.recording = false;
         }
 
         /// <summary>The TV side calls a listener method by name, e.g. TvCall("onError", 2, "lost").</summary>
@@ -68,7 +67,6 @@ namespace com.vallanix.skeleton
         List<TvBox> found = new List<TvBox>();
 
         public int rotation;
-        public bool recording;
 
         public void Start(object activity, AndroidJavaProxy listener)
         {
@@ -175,13 +173,11 @@ namespace com.vallanix.skeleton
 
         public void StartRecord()
         {
-            recording = true;
             Debug.Log("Phone StartRecord");
         }
 
         public void StopRecord()
         {
-            recording = false;
             Debug.Log("Phone StopRecord");
         }
 

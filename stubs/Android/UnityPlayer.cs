@@ -4,13 +4,7 @@ namespace com.unity3d.player
     public class UnityPlayer
     {
         /// <summary>The phone's activity; here a plain object the Java stand-ins take and ignore.</summary>
-        public class Activity
-        {
-            public override string ToString()
-            {
-                return "UnityPlayerActivity";
-            }
-        }
+        public class Activity { }
 
         public static object currentActivity = new Activity();
     }

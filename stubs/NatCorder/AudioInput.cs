@@ -7,12 +7,10 @@ namespace NatCorder.Inputs
 {
     public sealed class AudioInput : IDisposable
     {
-        private readonly bool mute;
         private readonly AudioInputAttachment attachment;
 
         public AudioInput(IMediaRecorder recorder, IClock clock, AudioSource audioSource, bool mute = false)
         {
-            this.mute = mute;
             attachment = audioSource.gameObject.AddComponent<AudioInputAttachment>();
             attachment.recorder = recorder;
             attachment.clock = clock;

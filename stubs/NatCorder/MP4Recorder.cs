@@ -56,32 +56,12 @@ namespace NatCorder
                     + "first frame timestamp (ns): " + firstFrameTimestamp + "\n"
                     + "last frame timestamp (ns): " + lastFrameTimestamp + "\n"
                     + "samples: " + sampleCount + " at " + sampleRate + " Hz, " + channelCount + " channels\n";
-            string path = WriteNewFile(text);
+            string path = Path.Combine(Application.temporaryCachePath,
+                "recording_" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss_fff") + ".mp4");
+            File.WriteAllText(path, text);
             var dispatcher = new MainDispatcher();
             dispatcher.Dispatch(() => recordingCallback(path));
             dispatcher.Dispose();
-        }
-
-        // The name carries the time to the millisecond; a taken name moves on by one millisecond.
-        private static string WriteNewFile(string text)
-        {
-            DateTime time = DateTime.Now;
-            while (true)
-            {
-                string path = Path.Combine(Application.temporaryCachePath,
-                    "recording_" + time.ToString("yyyy_MM_dd_HH_mm_ss_fff") + ".mp4");
-                try
-                {
-                    using (var stream = new FileStream(path, FileMode.CreateNew))
-                    using (var writer = new StreamWriter(stream))
-                        writer.Write(text);
-                    return path;
-                }
-                catch (IOException) when (File.Exists(path))
-                {
-                    time = time.AddMilliseconds(1);
-                }
-            }
         }
     }
 }

@@ -85,12 +85,7 @@ namespace UnityEngine
     /// <summary>Implements a Java interface: the Java side calls its methods by name, maybe from another thread.</summary>
     public class AndroidJavaProxy
     {
-        public readonly Type javaInterface;
-
-        public AndroidJavaProxy(string javaInterface)
-        {
-            this.javaInterface = AndroidJavaObject.FindClass(javaInterface);
-        }
+        public AndroidJavaProxy(string javaInterface) { }
 
         public virtual AndroidJavaObject Invoke(string methodName, object[] args)
         {

@@ -17,7 +17,7 @@ namespace UnityEngine
         public virtual int height { get; internal set; }
     }
 
-    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGBA32 = 4 }
 
     public class Texture2D : Texture
     {
@@ -128,14 +128,9 @@ namespace UnityEngine
             return null;
         }
 
-        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-
         public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest { asset = Load(path, type) };
 
-        public static void UnloadAsset(Object assetToUnload)
-        {
-            if (assetToUnload is GameObject) throw new ArgumentException("UnloadAsset may only be used on individual assets and can not be used on GameObject's / Components / AssetBundles");
-        }
+        public static void UnloadAsset(Object assetToUnload) { }
 
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
     }
@@ -147,7 +142,6 @@ namespace Unity.Collections
     {
         private readonly T[] items;
         public NativeArray(T[] items) { this.items = items; }
-        public int Length => items.Length;
         public void CopyTo(T[] array) => Array.Copy(items, array, Math.Min(items.Length, array.Length));
     }
 }

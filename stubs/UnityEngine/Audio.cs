@@ -4,7 +4,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum AudioSpeakerMode { Mono = 1, Stereo = 2 }
+    public enum AudioSpeakerMode { Stereo = 2 }
 
     public static class AudioSettings
     {
@@ -114,10 +114,7 @@ namespace UnityEngine
             recording ? (int)((Time.time - startTime) * clip.frequency) % clip.samples : 0;
     }
 
-    public struct Resolution
-    {
-        public int width, height, refreshRate;
-    }
+    public struct Resolution { }
 
     public struct WebCamDevice
     {
@@ -134,7 +131,7 @@ namespace UnityEngine
 
         public static WebCamDevice[] devices => new[]
         {
-            new WebCamDevice { name = "Camera 1", isFrontFacing = true, availableResolutions = new[] { new Resolution { width = 1280, height = 720, refreshRate = 30 } } }
+            new WebCamDevice { name = "Camera 1", isFrontFacing = true, availableResolutions = new[] { new Resolution() } }
         };
 
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)

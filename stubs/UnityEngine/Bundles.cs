@@ -64,7 +64,6 @@ namespace UnityEngine
             return AssetFiles.Create(name, Path.GetExtension(file), files[file], type);
         }
 
-        public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
         public AssetBundleRequest LoadAssetAsync(string name, Type type) => new AssetBundleRequest { asset = LoadAsset(name, type) };
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => LoadAssetAsync(name, typeof(T));
 

@@ -163,7 +163,7 @@ namespace UnityEngine
             Application.Reset(dataRoot);
         }
 
-        public static void Step(float dt = FrameTime) => Engine.Frame(dt);
+        public static void Step() => Engine.Frame(FrameTime);
 
         public static void Run(float seconds)
         {
@@ -174,7 +174,7 @@ namespace UnityEngine
         /// <summary>A key released in the next frame (Input.GetKeyUp).</summary>
         public static void KeyUp(KeyCode key) => Input.keysUp.Add(key);
 
-        public static void SetGravity(float x, float y, float z = 0) => Input.gyro.gravity = new Vector3(x, y, z);
+        public static void SetGravity(float x, float y) => Input.gyro.gravity = new Vector3(x, y, 0);
 
         /// <summary>Taps an active Button or Toggle by its path from a root.</summary>
         public static void Tap(string path)
@@ -192,11 +192,11 @@ namespace UnityEngine
 
         public static void Quit() => Engine.Broadcast("OnApplicationQuit");
 
-        /// <summary>What is shown: the active objects under root with their texts, sprites, fill and toggles, then the IMGUI labels and buttons.</summary>
-        public static string Screen(string root = "App/UI/Canvas")
+        /// <summary>What is shown: the active objects under App/UI/Canvas with their texts, sprites, fill and toggles, then the IMGUI labels and buttons.</summary>
+        public static string Screen()
         {
             StringBuilder sb = new StringBuilder();
-            GameObject go = GameObject.Find(root);
+            GameObject go = GameObject.Find("App/UI/Canvas");
             if (go != null) Dump(go.transform, "", sb);
             foreach (string line in GUI.drawn) sb.AppendLine(line);
             return sb.ToString();
@@ -236,7 +236,7 @@ namespace UnityEngine
         internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; }
     }
 
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
     public class Gyroscope
     {
@@ -268,7 +268,7 @@ namespace UnityEngine
         public static void Label(Rect position, string text) => drawn.Add("GUI label: " + text);
     }
 
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Assert = 1, Log = 3, Exception = 4 }
 
     public static class Debug
     {
@@ -290,7 +290,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public static class Application
     {

@@ -67,8 +67,6 @@ namespace UnityEngine.Networking
         private readonly CancellationTokenSource cancel = new CancellationTokenSource();
         private volatile bool aborted;
 
-        public UnityWebRequest(string url) : this(url, "GET", null) { }
-
         private UnityWebRequest(string url, string method, DownloadHandler handler)
         {
             this.url = url;
@@ -167,21 +165,15 @@ namespace UnityEngine
     /// <summary>Reads a file: a jar:file://dataPath!/assets/ URL is the streaming assets folder, as on the phone.</summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
-        public string url { get; }
         public string text { get; } = "";
-        public string error { get; }
-        public bool isDone => true;
         public override bool keepWaiting => false;
 
         public WWW(string url)
         {
-            this.url = url;
             string jar = "jar:file://" + Application.dataPath + "!/assets";
             string path = url.StartsWith(jar) ? Application.streamingAssetsPath + url.Substring(jar.Length)
                 : url.StartsWith("file://") ? url.Substring("file://".Length) : null;
-            if (path == null) error = "Unsupported URL";
-            else if (!File.Exists(path)) error = "Couldn't open file " + path;
-            else text = File.ReadAllText(path);
+            if (path != null && File.Exists(path)) text = File.ReadAllText(path);
         }
 
         public void Dispose() { }

@@ -21,7 +21,6 @@ namespace UnityEngine
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object o) => o is Object obj ? this == obj : base.Equals(o);
         public override int GetHashCode() => base.GetHashCode();
 
@@ -38,7 +37,6 @@ namespace UnityEngine
         public static Object Instantiate(Object original)
         {
             GameObject go = original as GameObject;
-            if (go == null) throw new ArgumentException("The Object you want to instantiate is null or not a GameObject.");
             GameObject clone = go.Clone(null);
             clone.name = go.name + "(Clone)";
             clone.AwakeTree();
@@ -56,8 +54,6 @@ namespace UnityEngine
 
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] components) : this(name, false)
         {
@@ -180,7 +176,6 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
 
         internal virtual Component CloneComponent() => (Component)MemberwiseClone();
     }
@@ -203,8 +198,6 @@ namespace UnityEngine
 
         public Transform parent { get => parentTransform; set => SetParent(value); }
         public Transform root => parentTransform == null ? this : parentTransform.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         /// <summary>The local values are kept (Unity would keep the world values; every caller sets the local ones after).</summary>

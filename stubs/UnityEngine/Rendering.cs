@@ -8,10 +8,9 @@ namespace UnityEngine
     public struct RenderTextureDescriptor
     {
         public int width, height, depthBufferBits;
-        public RenderTextureFormat colorFormat;
         public RenderTextureDescriptor(int width, int height, RenderTextureFormat colorFormat, int depthBufferBits)
         {
-            this.width = width; this.height = height; this.colorFormat = colorFormat; this.depthBufferBits = depthBufferBits;
+            this.width = width; this.height = height; this.depthBufferBits = depthBufferBits;
         }
     }
 
@@ -20,15 +19,13 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public static RenderTexture active;
-        public int depth;
 
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public RenderTexture(RenderTextureDescriptor desc) : this(desc.width, desc.height, desc.depthBufferBits) { }
 
         public static RenderTexture GetTemporary(RenderTextureDescriptor desc) => new RenderTexture(desc);
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) => new RenderTexture(width, height, depthBuffer);
         public static void ReleaseTemporary(RenderTexture temp) { }
-        public void Release() { }
         public RenderBuffer colorBuffer => new RenderBuffer();
         public IntPtr GetNativeTexturePtr() => IntPtr.Zero;
     }
@@ -45,10 +42,9 @@ namespace UnityEngine
         public Texture mainTexture;
         public Vector2 mainTextureOffset;
         public Vector2 mainTextureScale = Vector2.one;
-        public readonly System.Collections.Generic.Dictionary<string, float> floats = new System.Collections.Generic.Dictionary<string, float>();
 
         public Material(Shader shader) { this.shader = shader; }
-        public void SetFloat(string name, float value) => floats[name] = value;
+        public void SetFloat(string name, float value) { }
     }
 
     public class Camera : Behaviour
@@ -77,7 +73,6 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-        public Vector3 GetPosition(int index) => positions[index];
 
         internal override Component CloneComponent()
         {
@@ -111,12 +106,12 @@ namespace UnityEngine
         public static Rendering.GraphicsDeviceType graphicsDeviceType => Rendering.GraphicsDeviceType.Null;
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft, UpperCenter }
 }
 
 namespace UnityEngine.Rendering
 {
-    public enum GraphicsDeviceType { OpenGLES3 = 11, Null = 4, Vulkan = 21 }
+    public enum GraphicsDeviceType { Null = 4, Vulkan = 21 }
 
     public struct AsyncGPUReadbackRequest
     {

@@ -12,7 +12,6 @@ namespace UnityEngine.Events
     {
         private readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { foreach (UnityAction a in listeners.ToList()) a(); }
     }
@@ -21,8 +20,6 @@ namespace UnityEngine.Events
     {
         private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToList()) a(arg0); }
     }
 }
@@ -45,7 +42,6 @@ namespace UnityEngine.UI
 
     public class Graphic : Behaviour
     {
-        public Color color = Color.white;
         public RectTransform rectTransform => transform as RectTransform;
     }
 
@@ -139,7 +135,7 @@ namespace UnityEngine.UI
 
     public class AspectRatioFitter : Behaviour
     {
-        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
+        public enum AspectMode { HeightControlsWidth }
         public AspectMode aspectMode;
         public float aspectRatio = 1;
     }

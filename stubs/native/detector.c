@@ -4,18 +4,12 @@
 #define MAX_PERSON 2
 #define POINTS_XY 28 /* 14 (x,y) points per person, in ImiDecive's order */
 
-static int frame_size, frame_width, frame_height, frame_rotation;
-
 static int pose_num, pose_width, pose_height, pose_orientation;
 static float pose_points[MAX_PERSON * POINTS_XY];
 
-/* The camera frame (RGBA); the stand-in keeps its size and rotation. */
+/* The camera frame (RGBA); the stand-in does not read it. */
 void setData(unsigned char *data, int size, int width, int height, int rotation)
 {
-    frame_size = size;
-    frame_width = width;
-    frame_height = height;
-    frame_rotation = rotation;
 }
 
 /* The host's pose: num people (0 to 2), POINTS_XY floats each, the image size and orientation. */
