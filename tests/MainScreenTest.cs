@@ -57,6 +57,7 @@ public class MainScreenTest : AppTest
         string screen = Screen();
         Assert.Contains(Launch + "/failure\n", screen);
         Assert.Contains(Launch + "/btn_connect/Text text=\"连接\"", screen);
+        Assert.True(Logged("Umeng Event KW_Event_ConnectTVKPResult {\"KW_Key_ConnectTVKPResult\":\"连接失败\"}"));
         Assert.Contains(Logs, l => l.StartsWith("Error: [\"Search.Providers.Count<=0\",\"IP:") && l.Contains("\"LocalAreaIp.Count:"));
     }
 
