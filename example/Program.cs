@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Threading;
 using com.vallanix.skeleton;
 using UnityEngine;
 
@@ -55,17 +54,6 @@ public static class Program
     /// <summary>The image size and orientation of the last pose; pose none keeps them.</summary>
     static int poseWidth, poseHeight, poseOrientation;
 
-    /// <summary>Runs frames as a player would: a frame time of the wall clock passes with each.</summary>
-    static void Wait(float seconds)
-    {
-        int frames = (int)Math.Round(seconds / Host.FrameTime);
-        for (int i = 0; i < frames && !Host.quitRequested; i++)
-        {
-            Host.Step();
-            Thread.Sleep(TimeSpan.FromSeconds(Host.FrameTime));
-        }
-    }
-
     static void Run(string line)
     {
         string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -73,7 +61,7 @@ public static class Program
         string rest = line.Substring(w[0].Length).Trim();
         switch (w[0])
         {
-            case "wait": Wait(F(w[1])); break;
+            case "wait": Host.Run(F(w[1]), true); break;
             case "tap": Host.Tap(rest); Host.Step(); break;
             case "back": Host.KeyUp(KeyCode.Escape); Host.Step(); break;
             case "gravity": Host.SetGravity(F(w[1]), F(w[2])); Host.Step(); break;

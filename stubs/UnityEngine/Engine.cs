@@ -165,10 +165,15 @@ namespace UnityEngine
 
         public static void Step() => Engine.Frame(FrameTime);
 
-        public static void Run(float seconds)
+        /// <summary>Runs frames for seconds of game time; with wallClock, a frame time of real time passes with each, as for a player.</summary>
+        public static void Run(float seconds, bool wallClock = false)
         {
             int frames = (int)Math.Round(seconds / FrameTime);
-            for (int i = 0; i < frames && !quitRequested; i++) Step();
+            for (int i = 0; i < frames && !quitRequested; i++)
+            {
+                Step();
+                if (wallClock) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(FrameTime));
+            }
         }
 
         /// <summary>A key released in the next frame (Input.GetKeyUp).</summary>
