@@ -17,18 +17,24 @@ public class AssetBundleInfo
 
     public void Load()
     {
-        // Loads only from the None state, so a bundle that is already loading or loaded is never
-        // opened twice.
+        // Opens only from the None state, so a bundle that is already loading or loaded is never
+        // opened twice. A bundle that is still loading is finished at once: taking the request's
+        // bundle before it is done stalls until it is loaded.
         if (state == AssetBundleState.None)
         {
             assetBundle = AssetBundle.LoadFromFile(Application.streamingAssetsPath + "/AssetBundles/" + name);
             state = AssetBundleState.Loaded;
         }
+        else if (state == AssetBundleState.Loading)
+        {
+            assetBundle = request.assetBundle;
+            state = AssetBundleState.Loaded;
+        }
     }
 
     /// <summary>
-    /// The coroutine moves state to Loaded once the request finishes. Callers poll state to wait
-    /// for it.
+    /// The coroutine moves state to Loaded once the request finishes, unless a Load or Unload has
+    /// finished it first. Callers poll state to wait for it.
     /// </summary>
     public void LoadAsync()
     {
@@ -48,6 +54,11 @@ public class AssetBundleInfo
             yield return null;
         }
 
+        if (state != AssetBundleState.Loading)
+        {
+            yield break;
+        }
+
         assetBundle = request.assetBundle;
 
         state = AssetBundleState.Loaded;
@@ -56,9 +67,14 @@ public class AssetBundleInfo
     // Unload the asset
     public void Unload()
     {
-        // A bundle that is still loading is not unloaded and keeps its state. Unload(true) also
-        // destroys objects loaded from it. Unused assets are freed and a GC is forced on every
+        // A bundle that is still loading is finished first, so that it is unloaded too. Unload(true)
+        // also destroys objects loaded from it. Unused assets are freed and a GC is forced on every
         // call.
+        if (state == AssetBundleState.Loading)
+        {
+            Load();
+        }
+
         if (state == AssetBundleState.Loaded)
         {
             assetBundle.Unload(true);

@@ -167,8 +167,8 @@ public class ImiDecive
 
                     PoseKeyPoint keypoint = keypoints[personIndex];
                     
-                    // Both values come from the last person processed. getKeyPointsFromNative
-                    // never sets width or height, so they stay at PoseKeyPoint's default of 0.
+                    // Both values come from the last person processed: the frame size that
+                    // getKeyPointsFromNative copies from the native side.
                     streamData.width = keypoint.width;
                     streamData.height = keypoint.height;
 
@@ -389,6 +389,8 @@ public class ImiDecive
             // detected with no per-point check.
             for (int i = 0; i < skeletonNum; ++i)
             {
+                keypoints[i].width = width;
+                keypoints[i].height = height;
                 keypoints[i].head_x = pointsArray[i * POINTSXY_NUM];
                 keypoints[i].head_y = pointsArray[i * POINTSXY_NUM + 1];
                 keypoints[i].head_is_detect = true;

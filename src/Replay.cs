@@ -125,15 +125,13 @@ public class Replay
             return;
         }
 
-        // If the microphone already stopped, the recorder is left undisposed and isRecording stays
-        // true.
-        if (!Microphone.IsRecording(null))
+        // If the microphone already stopped on its own, the recording is still ended.
+        if (Microphone.IsRecording(null))
         {
-            return;
+            // 关闭麦克风
+            Microphone.End(null);
         }
 
-        // 关闭麦克风
-        Microphone.End(null);
         audioSource.Stop();
 
         // 结束录制

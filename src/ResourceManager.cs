@@ -69,8 +69,8 @@ public class ResourceManager
 
         public void Load()
         {
-            // Only the first load hits Resources; later calls reuse the cached asset.
-            if (state == AssetState.None)
+            // A load that has not finished hits Resources; later calls reuse the cached asset.
+            if (state != AssetState.Loaded)
             {
                 asset = Resources.Load(path, type);
             }

@@ -53,7 +53,8 @@ public class UpdateManager1
         UnityWebRequest req = UnityWebRequest.Get(root + "AssetBundles/files.txt");
         yield return req.SendWebRequest();
 
-        string[] content = req.downloadHandler.text.Replace("\r", "").Split('\n');
+        string[] content = req.downloadHandler.text.Replace("\r", "").Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+        req.Dispose();
         foreach (var f in content)
         {
             var str = f.Split('|');
@@ -67,7 +68,7 @@ public class UpdateManager1
 
     public void GetLocalResManifest()
     {
-        string[] content = File.ReadAllText(Application.persistentDataPath + "/AssetBundles/files.txt").Replace("\r", "").Split('\n');
+        string[] content = File.ReadAllText(Application.persistentDataPath + "/AssetBundles/files.txt").Replace("\r", "").Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
         foreach (var f in content)
         {
             var str = f.Split('|');
@@ -113,6 +114,7 @@ public class UpdateManager1
             yield return req.SendWebRequest();
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllBytes(file, req.downloadHandler.data);
+            req.Dispose();
             downloads.RemoveAt(0);
         }
 

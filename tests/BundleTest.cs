@@ -75,6 +75,23 @@ public class BundleTest : AppTest
     }
 
     [Fact]
+    public void LoadAndUnloadFinishABundleThatIsStillLoading()
+    {
+        StartWithBundles();
+        Wait(1);
+        app.ABHolder.LoadAsync(A);
+        GameObject a = (GameObject)app.ABMgr.Load("UI/A.prefab", typeof(GameObject));
+        Assert.Equal("A", a.name);
+
+        AssetBundleInfo infoB = app.ABHolder.LoadAsync(B);
+        app.ABHolder.Unload(B);
+        Wait(0.2f);
+        Assert.False(app.ABHolder.infoLookup.ContainsKey(B));
+        Assert.Equal(AssetBundleState.None, infoB.state);
+        Assert.True(infoB.assetBundle == null);
+    }
+
+    [Fact]
     public void LoadsAnAssetAndASceneAsyncAndUnloadsTheScene()
     {
         StartWithBundles();
@@ -108,6 +125,10 @@ public class BundleTest : AppTest
         app.StartCoroutine(LoadAsync("Prefabs/Panels/WaitingPanel", o => second = o));
         StepUntil(() => second != null);
         Assert.Same(loaded, second);
+
+        // A Load while a LoadAsync is pending loads the asset at once.
+        app.ResMgr.LoadAsync("Prefabs/Panels/AlertPanel", typeof(GameObject));
+        Assert.Equal("AlertPanel", app.ResMgr.Load("Prefabs/Panels/AlertPanel", typeof(GameObject)).name);
     }
 
     IEnumerator LoadAsync(string path, Action<UnityEngine.Object> done)
@@ -124,8 +145,8 @@ public class BundleTest : AppTest
         {
             Start();
             Directory.CreateDirectory(Application.streamingAssetsPath + "/AssetBundles");
-            File.WriteAllText(Application.streamingAssetsPath + "/AssetBundles/files.txt", "shader|1\ncommon|2");
-            server.Write("AssetBundles/files.txt", "shader|1\ncommon|3\n" + A + "|4");
+            File.WriteAllText(Application.streamingAssetsPath + "/AssetBundles/files.txt", "shader|1\ncommon|2\n");
+            server.Write("AssetBundles/files.txt", "shader|1\ncommon|3\n" + A + "|4\n");
             server.Write("AssetBundles/shader", "old shader");
             server.Write("AssetBundles/common", "new common");
             server.Write("AssetBundles/" + A, "new a");

@@ -47,6 +47,12 @@ public class RecordTest : AppTest
         Wait(0.5f);
         Tap(Side + "/recordCtrl/on/btn");
         Assert.Contains("frames: 16 of 720x1280", File.ReadAllText(LastScanned()));
+
+        // The microphone stops on its own while recording: stopping still saves the recording.
+        Tap(Side + "/recordCtrl/of/btn");
+        Microphone.End(null);
+        Tap(Side + "/recordCtrl/on/btn");
+        Assert.Equal(3, Logs.Count(l => l.StartsWith("Phone ScanGallery ")));
     }
 
     [Fact]

@@ -24,7 +24,7 @@ namespace NatCorder.Internal {
                 case RuntimePlatform.IPhonePlayer:
                     // The workload travels to the render thread as a GCHandle passed in the event
                     // id. DequeueRender frees it, so each dispatch must be dequeued exactly once.
-                    GL.IssuePluginEvent(Marshal.GetFunctionPointerForDelegate(new UnityRenderingEvent(DequeueRender)), ((IntPtr)GCHandle.Alloc(workload, GCHandleType.Normal)).ToInt32());
+                    GL.IssuePluginEvent(Marshal.GetFunctionPointerForDelegate(renderDelegate), ((IntPtr)GCHandle.Alloc(workload, GCHandleType.Normal)).ToInt32());
                     break;
                 default:
                     // On other platforms the workload is only logged and never runs.
@@ -57,6 +57,9 @@ namespace NatCorder.Internal {
 
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
         private delegate void UnityRenderingEvent (int context);
+
+        // Held in a static field so that the delegate native code calls is never collected.
+        private static readonly UnityRenderingEvent renderDelegate = new UnityRenderingEvent(DequeueRender);
         #endregion
     }
 }

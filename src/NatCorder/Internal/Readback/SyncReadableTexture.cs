@@ -19,9 +19,12 @@ namespace NatCorder.Internal.Readback {
         }
 
         public override void Readback (Action<IntPtr> handler) {
-            // ReadPixels reads from the active render texture, so it must be set first.
+            // ReadPixels reads from the active render texture, so it must be set first, and the
+            // previous one is restored after.
+            var previous = RenderTexture.active;
             RenderTexture.active = this.renderTexture;
             this.readbackBuffer.ReadPixels(new Rect(0, 0, this.renderTexture.width, this.renderTexture.height), 0, 0, false);
+            RenderTexture.active = previous;
             this.readbackBuffer.GetRawTextureData<byte>().CopyTo(this.pixelBuffer);
             // Pinning gives the handler a fixed address that is valid only until the handler
             // returns.
