@@ -74,27 +74,26 @@ public class IPlayerInfo
 		jointInfo.fixFrameCount = 0L;
 		playerPosition = default(Vector3);
 		playerGround = default(Vector3);
-		playerLimbsAngular = new Vector3[13];
-		for (int j = 0; j < 13; j++)
+		playerLimbsAngular = new Vector3[(int)Limb.Count];
+		for (int j = 0; j < (int)Limb.Count; j++)
 		{
 			// (-1,-1,-1) is the value for a limb whose joints were not both tracked.
 			playerLimbsAngular[j] = new Vector3(-1f, -1f, -1f);
 		}
-		int num = 20;
-		normalizedSkeletonPos = new Vector3[num];
-		playerJointsPos = new Vector3[num];
-		playerJointsSpeed = new Vector3[num];
-		playerJointsTracked = new bool[num];
-		playerJointsOri = new Quaternion[num];
-		skeletons = new ImiSkeleton[num];
-		for (int i = 0; i < num; i++)
+		normalizedSkeletonPos = new Vector3[TOTAL_JOINTS];
+		playerJointsPos = new Vector3[TOTAL_JOINTS];
+		playerJointsSpeed = new Vector3[TOTAL_JOINTS];
+		playerJointsTracked = new bool[TOTAL_JOINTS];
+		playerJointsOri = new Quaternion[TOTAL_JOINTS];
+		skeletons = new ImiSkeleton[TOTAL_JOINTS];
+		for (int i = 0; i < TOTAL_JOINTS; i++)
 		{
 			skeletons[i].id = (ImiSkeleton.Index)i;
 		}
-		distanceDatas = new List<Vector3>[20];
-		speedDatas = new List<Vector4>[20];
-		timeDatas = new List<DateTime>[20];
-		for (int k = 0; k < 20; k++)
+		distanceDatas = new List<Vector3>[TOTAL_JOINTS];
+		speedDatas = new List<Vector4>[TOTAL_JOINTS];
+		timeDatas = new List<DateTime>[TOTAL_JOINTS];
+		for (int k = 0; k < TOTAL_JOINTS; k++)
 		{
 			distanceDatas[k] = new List<Vector3>();
 			speedDatas[k] = new List<Vector4>();
@@ -110,8 +109,7 @@ public class IPlayerInfo
 
 	public void SetSkeletons(ImiSkeletonData userSkeletons)
 	{
-		int num = 20;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < TOTAL_JOINTS; i++)
 		{
 			skeletons[i].id = (ImiSkeleton.Index)i;
 			skeletons[i].isTracked = userSkeletons.skeletonPositionTrackingState[i] == ImiSkeletonPositionTrackingState.IMI_SKELETON_POSITION_TRACKED;
@@ -134,23 +132,23 @@ public class IPlayerInfo
 
 	private Vector4 CalcDisTime(List<Vector4> datas)
 	{
-		float num = 0f;
-		float num2 = 0f;
-		float num3 = 0f;
-		float num4 = 0f;
+		float sumX = 0f;
+		float sumY = 0f;
+		float sumZ = 0f;
+		float sumW = 0f;
 		for (int i = 0; i < datas.Count; i++)
 		{
-			num += datas[i].x;
-			num2 += datas[i].y;
-			num3 += datas[i].z;
-			num4 += datas[i].w;
+			sumX += datas[i].x;
+			sumY += datas[i].y;
+			sumZ += datas[i].z;
+			sumW += datas[i].w;
 		}
-		return new Vector4(num, num2, num3, num4);
+		return new Vector4(sumX, sumY, sumZ, sumW);
 	}
 
 	public void CalcJointsSpeed()
 	{
-		for (int i = 0; i < 20; i++)
+		for (int i = 0; i < TOTAL_JOINTS; i++)
 		{
 			if (!skeletons[i].isTracked)
 			{
@@ -166,7 +164,7 @@ public class IPlayerInfo
 			}
 			TimeSpan timeSpan = timeDatas[i][1] - timeDatas[i][0];
 			// Time is in units of 100 ms: a 33 ms gap gives 0.33.
-			Vector4 value = VecVector4(distanceDatas[i][1] - distanceDatas[i][0], (float)(timeSpan.TotalMilliseconds / 100.0));
+			Vector4 delta = VecVector4(distanceDatas[i][1] - distanceDatas[i][0], (float)(timeSpan.TotalMilliseconds / 100.0));
 			distanceDatas[i].RemoveAt(0);
 			distanceDatas[i].Add(skeletons[i].position);
 			timeDatas[i].RemoveAt(0);
@@ -175,15 +173,15 @@ public class IPlayerInfo
 			// frame of a joint. It comes from the window before the new delta is added.
 			if (speedDatas[i].Count < speedFrameLimit)
 			{
-				speedDatas[i].Add(value);
+				speedDatas[i].Add(delta);
 				continue;
 			}
-			Vector4 vector = CalcDisTime(speedDatas[i]);
+			Vector4 sum = CalcDisTime(speedDatas[i]);
 			// Sum of displacement over summed time, per 100 ms. For example, x sums to 0.5 over w
 			// 1.65 gives 0.30. If w sums to zero, the float division gives infinity or NaN.
-			skeletons[i].speed = new Vector3(vector.x / vector.w, vector.y / vector.w, vector.z / vector.w);
+			skeletons[i].speed = new Vector3(sum.x / sum.w, sum.y / sum.w, sum.z / sum.w);
 			speedDatas[i].RemoveAt(0);
-			speedDatas[i].Add(value);
+			speedDatas[i].Add(delta);
 		}
 	}
 
@@ -301,21 +299,21 @@ public class IPlayerInfo
 		// Tests limbs 8 and 11 by index and joints 12, 13, 16 and 17. Each call stores one sample
 		// in the ring buffer. It returns true only when more than 90 of the last 100 samples
 		// passed, so it needs at least 91 calls.
-		bool flag = (skeletons[12].isTracked && skeletons[13].isTracked && skeletons[16].isTracked && skeletons[17].isTracked && Math.Abs(skeletons[12].position.z - skeletons[16].position.z) < 0.04f && playerLimbsAngular[8].y < 0f && playerLimbsAngular[11].y < 0f) || (Math.Abs(playerLimbsAngular[8].y) > 83f && Math.Abs(playerLimbsAngular[11].y) > 83f);
-		confidenceArr[confidenceP++] = flag;
+		bool straight = (skeletons[12].isTracked && skeletons[13].isTracked && skeletons[16].isTracked && skeletons[17].isTracked && Math.Abs(skeletons[12].position.z - skeletons[16].position.z) < 0.04f && playerLimbsAngular[8].y < 0f && playerLimbsAngular[11].y < 0f) || (Math.Abs(playerLimbsAngular[8].y) > 83f && Math.Abs(playerLimbsAngular[11].y) > 83f);
+		confidenceArr[confidenceP++] = straight;
 		if (confidenceP == 100)
 		{
 			confidenceP = 0;
 		}
-		int num = 0;
+		int passed = 0;
 		for (int i = 0; i < 100; i++)
 		{
 			if (confidenceArr[i])
 			{
-				num++;
+				passed++;
 			}
 		}
-		return num > 90;
+		return passed > 90;
 	}
 
 	private bool standStill()
@@ -382,11 +380,11 @@ public class IPlayerInfo
 
 	public void CalcLimbsAngular()
 	{
-		for (int i = 0; i < 13; i++)
+		for (int i = 0; i < (int)Limb.Count; i++)
 		{
 			Vector3 angular = new Vector3(-1f, -1f, -1f);
 			// Relies on Limb values 0..12. A value with no case keeps (-1,-1,-1).
-			switch ((Limb)Enum.ToObject(typeof(Limb), i))
+			switch ((Limb)i)
 			{
 			case Limb.Left_Forearm:
 				angular = CalcLimbAngular(7, 5);
@@ -434,29 +432,29 @@ public class IPlayerInfo
 
 	private Quaternion GetQuaternion(Matrix4x4 jointMatrix4x4)
 	{
-		Vector4 column = jointMatrix4x4.GetColumn(2);
-		Vector4 column2 = jointMatrix4x4.GetColumn(1);
+		Vector4 forward = jointMatrix4x4.GetColumn(2);
+		Vector4 upwards = jointMatrix4x4.GetColumn(1);
 		// Column 2 is used as forward and column 1 as up. Which components are negated depends on
 		// mirroring.
 		if (isMirror)
 		{
-			column.y = 0f - column.y;
-			column2.x = 0f - column2.x;
-			column2.z = 0f - column2.z;
+			forward.y = -forward.y;
+			upwards.x = -upwards.x;
+			upwards.z = -upwards.z;
 		}
 		else
 		{
-			column.x = 0f - column.x;
-			column.y = 0f - column.y;
-			column2.z = 0f - column2.z;
+			forward.x = -forward.x;
+			forward.y = -forward.y;
+			upwards.z = -upwards.z;
 		}
 		// NaN, infinite, out-of-range or zero axes give identity instead of passing bad input to
 		// LookRotation.
-		if (!IsLegal(column) || !IsLegal(column2) || column == Vector4.zero || column2 == Vector4.zero)
+		if (!IsLegal(forward) || !IsLegal(upwards) || forward == Vector4.zero || upwards == Vector4.zero)
 		{
 			return Quaternion.identity;
 		}
-		return Quaternion.LookRotation(column, column2);
+		return Quaternion.LookRotation(forward, upwards);
 	}
 
 	public static bool IsLegal(Vector4 v)
