@@ -75,15 +75,15 @@ public abstract class BasePanel
 		frag.transform = transform;
 		// Layout values are saved before reparenting and put back afterwards, so the fragment
 		// keeps its prefab size, position, rotation and scale under the new parent.
-		Vector2 v3 = transform.sizeDelta;
-		Vector3 v4 = transform.anchoredPosition3D;
-		Vector3 v5 = transform.localEulerAngles;
-		Vector3 v6 = transform.localScale;
+		Vector2 sizeDelta = transform.sizeDelta;
+		Vector3 anchoredPosition3D = transform.anchoredPosition3D;
+		Vector3 localEulerAngles = transform.localEulerAngles;
+		Vector3 localScale = transform.localScale;
 		transform.transform.SetParent(parent != null ? parent.transform : this.transform);
-		transform.sizeDelta = v3;
-		transform.anchoredPosition3D = v4;
-		transform.localEulerAngles = v5;
-		transform.localScale = v6;
+		transform.sizeDelta = sizeDelta;
+		transform.anchoredPosition3D = anchoredPosition3D;
+		transform.localEulerAngles = localEulerAngles;
+		transform.localScale = localScale;
 		frag.panel = this;
 		// Added before OnCreate and OnShow, so fragment code can already find itself in showFrags.
 		showFrags.Add(frag);

@@ -83,9 +83,9 @@ public class DownloadPanel : BasePanel
     {
         // With len 0 the ratio is NaN or infinite; pos 512 of len 2048 gives a fill of 0.25 and
         // shows 25%.
-        progressImg.fillAmount = (float)pos / (float)len;
+        progressImg.fillAmount = (float)pos / len;
         // The percentage is truncated, so 99.9 shows as 99%.
-        progressTxt.text = (int)((float)pos / (float)len * 100) + "%";
+        progressTxt.text = (int)((float)pos / len * 100) + "%";
     }
 
     public override void OnHide()

@@ -49,12 +49,11 @@ public class IMIPlayerManager
 				if (m_StreamSkeletonDataQueue != null)
 				{
 					ImiSkeletonData[] skeletonData = m_StreamSkeletonDataQueue.skeletonFrame.skeletonData;
-					ImiSkeletonData[] array = skeletonData;
-					foreach (ImiSkeletonData userinfo in array)
+					foreach (ImiSkeletonData userinfo in skeletonData)
 					{
 						if (userinfo.trackingState == ImiSkeletonTrackingState.IMI_SKELETON_TRACKING_STATE_TRACKED)
 						{
-							IPlayerInfo playerInfo = new IPlayerInfo();
+							IPlayerInfo playerInfo;
 							int trackingID = userinfo.trackingID;
 							IPlayerInfo value = null;
 							if (!m_PlayerInfos.TryGetValue(trackingID, out value))

@@ -97,10 +97,8 @@ public class ImiDecive
                 streamData = new StreamData();
                 streamData.skeletonFrame = new ImiSkeletonFrame();
 
-                // This size of 2 is written as a literal. It must stay equal to MAX_PERSON_NUM,
-                // because the loops below index up to that constant.
-                streamData.skeletonFrame.skeletonData = new ImiSkeletonData[2];
-                for(int i = 0; i < 2; ++i)
+                streamData.skeletonFrame.skeletonData = new ImiSkeletonData[MAX_PERSON_NUM];
+                for(int i = 0; i < MAX_PERSON_NUM; ++i)
                 {
                     streamData.skeletonFrame.skeletonData[i].skeletonPositions = new ImiVector4[20];
                     streamData.skeletonFrame.skeletonData[i].trackingID = -1;
@@ -130,7 +128,7 @@ public class ImiDecive
 
                 if (this.missCount >= 100)
                 {
-                    for (int i = 0; i < 2; ++i)
+                    for (int i = 0; i < MAX_PERSON_NUM; ++i)
                     {
                         clearSkeletonData(i);
                     }
@@ -150,7 +148,7 @@ public class ImiDecive
                 {
                     if (i > skeletonNum - 1 && streamData.skeletonFrame.skeletonData[i].trackingID != -1)
                     {
-                        clearSkeletonData((int)i);
+                        clearSkeletonData(i);
                     }
                 }
 
@@ -158,8 +156,6 @@ public class ImiDecive
                 {
                     int personIndex = i;
 
-                    // This value is read but not used afterwards.
-                    int oldTrackingID = streamData.skeletonFrame.skeletonData[personIndex].trackingID;
                     // Tracking IDs are just slot index + 1, so an ID can move to a different
                     // person when people swap places.
                     streamData.skeletonFrame.skeletonData[personIndex].trackingID = personIndex + 1;

@@ -28,7 +28,7 @@ public class PanelManager
     public BasePanel Show<T>( params System.Object[] args) where T : BasePanel, new()
     {
         BasePanel panel = new T();
-        GameObject obj = GameObject.Instantiate(App.Ins.ResMgr.Load(panel.path, typeof(GameObject)) as GameObject) as GameObject;
+        GameObject obj = GameObject.Instantiate(App.Ins.ResMgr.Load(panel.path, typeof(GameObject)) as GameObject);
         panel.gameObject = obj;
         RectTransform rect = obj.GetComponent<RectTransform>();
         panel.transform = rect;
@@ -47,16 +47,16 @@ public class PanelManager
 
     public void Hide(BasePanel panel)
     {
-        bool flag = false;
+        bool shown = false;
         for (int i = 0; i < shows.Count; i++)
         {
             if (shows[i] == panel)
             {
-                flag = true;
+                shown = true;
                 break;
             }
         }
-        if (flag)
+        if (shown)
         {
             panel.OnHide();
             shows.Remove(panel);
@@ -81,16 +81,16 @@ public class PanelManager
     public void Destroy(BasePanel panel)
     {
         Hide(panel);
-        bool flag = false;
+        bool created = false;
         for (int i = 0; i < alls.Count; i++)
         {
             if (alls[i] == panel)
             {
-                flag = true;
+                created = true;
                 break;
             }
         }
-        if (flag)
+        if (created)
         {
             panel.OnDestroy();
             GameObject.Destroy(panel.gameObject);

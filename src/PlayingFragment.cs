@@ -186,24 +186,24 @@ public abstract class PlayingFragment : BaseFragment
 	{
 		base.OnUpdate();
 
-		// f is true when any player is being tracked (not lost).
-		bool f = false;
+		// True when any player is being tracked (not lost).
+		bool tracked = false;
 		foreach (var item in App.Ins.PlayerMgr.GetAllPlayerInfo().Values)
 		{
-			if (!item.GetIsLostTime()) f = true;
+			if (!item.GetIsLostTime()) tracked = true;
 		}
 
 		if (flag_effect)
 		{
 			// The side menu slides to sideHidePos while a player is tracked; otherwise it sits at
 			// (0, 960).
-			side.anchoredPosition = f ? sideHidePos : new Vector2(0, 960);
+			side.anchoredPosition = tracked ? sideHidePos : new Vector2(0, 960);
 		}
 		else
 	{
 			effect.gameObject.SetActive(setting.effect);
-			p.gameObject.SetActive(!f && !setting.effect);
-			side.anchoredPosition = f && !setting.effect ? sideHidePos : new Vector2(0, 960);
+			p.gameObject.SetActive(!tracked && !setting.effect);
+			side.anchoredPosition = tracked && !setting.effect ? sideHidePos : new Vector2(0, 960);
 		}
 	}
 

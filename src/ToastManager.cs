@@ -84,14 +84,14 @@ public class ToastManager
     {
         RectTransform transform = gameObject.GetComponent<RectTransform>();
         Vector2 sizeDelta = transform.sizeDelta;
-        Vector3 p = transform.anchoredPosition3D;
-        Vector3 r = transform.localEulerAngles;
-        Vector3 s = transform.localScale;
+        Vector3 anchoredPosition3D = transform.anchoredPosition3D;
+        Vector3 localEulerAngles = transform.localEulerAngles;
+        Vector3 localScale = transform.localScale;
 
         transform.transform.SetParent(root.transform);
         transform.sizeDelta = sizeDelta;
-        transform.anchoredPosition3D = p;
-        transform.localEulerAngles = r;
-        transform.localScale = s;
+        transform.anchoredPosition3D = anchoredPosition3D;
+        transform.localEulerAngles = localEulerAngles;
+        transform.localScale = localScale;
     }
 }

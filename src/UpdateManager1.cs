@@ -84,13 +84,13 @@ public class UpdateManager1
     {
         for (var i = 0; i < remotes.Count; i ++)
         {
-            var flag = false;
+            var found = false;
 
             for (var j = 0; j < locals.Count; j++)
             {
                 if (remotes[i].path == locals[j].path)
                 {
-                    flag = true;
+                    found = true;
                     if (remotes[i].md5 != locals[j].md5)
                     {
                         downloads.Add(remotes[i]);
@@ -98,7 +98,7 @@ public class UpdateManager1
                 }
             }
 
-            if (!flag)
+            if (!found)
             {
                 downloads.Add(remotes[i]);
             }
