@@ -21,8 +21,8 @@ public class ImiPhoneHandler : BaseService
 #region 相机接口提示
 
     /// <summary>
-    /// Every code gets the same alert. The alert sits on the right while a playing panel is shown,
-    /// and in the middle otherwise.
+    /// Every code gets the same alert. The alert turns sideways while a playing panel is shown,
+    /// and stays upright otherwise.
     /// </summary>
     private void OnError(int code, string msg)
     {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Xunit;
 
 /// <summary>
-/// The rules the jobs rest on: Messenger's broadcasts and MonoDispatcher's timers.
+/// Messenger's broadcasts and MonoDispatcher's timers.
 /// </summary>
 public class CoreTest : AppTest
 {

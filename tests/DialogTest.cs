@@ -3,7 +3,7 @@ using com.vallanix.skeleton;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 5, 6 and 12: the guide dialogs, help and gallery, the camera-service alerts.</summary>
+/// <summary>The guide dialogs, help and gallery, the camera-service alerts.</summary>
 public class DialogTest : AppTest
 {
     const string Main = "App/UI/Canvas/Panel/Full/MainPanel2(Clone)";

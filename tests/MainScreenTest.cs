@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The main screen's jobs: connect, permission alert, Back to quit, gravity, console, life cycle
+/// The main screen: connect, permission alert, Back to quit, gravity, console, life cycle
 /// and the phone's utilities.
 /// </summary>
 public class MainScreenTest : AppTest

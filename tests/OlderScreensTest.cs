@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 13: MainPanel and MainPanel1 to ConnectPanel, DevicesPanel, CheckWifiPanel, BlockPanel, PlayingPanel.</summary>
+/// <summary>MainPanel and MainPanel1 to ConnectPanel, DevicesPanel, CheckWifiPanel, BlockPanel, PlayingPanel.</summary>
 public class OlderScreensTest : AppTest
 {
     const string Full = "App/UI/Canvas/Panel/Full/";
