@@ -15,7 +15,7 @@ public class IMIPlayerManager
 		/// Holds only the latest frame. Frames that arrive before Update runs replace earlier ones
 		/// unprocessed.
 		/// </summary>
-		private StreamData m_StreamSkeletonDataQueue;
+		private StreamData m_LatestSkeletonFrame;
 
 		private Dictionary<int, IPlayerInfo> m_PlayerInfos = new Dictionary<int, IPlayerInfo>();
 
@@ -46,9 +46,9 @@ public class IMIPlayerManager
 		{
 			while (true)
 			{
-				if (m_StreamSkeletonDataQueue != null)
+				if (m_LatestSkeletonFrame != null)
 				{
-					ImiSkeletonData[] skeletonData = m_StreamSkeletonDataQueue.skeletonFrame.skeletonData;
+					ImiSkeletonData[] skeletonData = m_LatestSkeletonFrame.skeletonFrame.skeletonData;
 					foreach (ImiSkeletonData userinfo in skeletonData)
 					{
 						if (userinfo.trackingState == ImiSkeletonTrackingState.IMI_SKELETON_TRACKING_STATE_TRACKED)
@@ -79,7 +79,7 @@ public class IMIPlayerManager
 					}
 					// Each frame is consumed once; later loop passes idle until the next frame
 					// arrives.
-					m_StreamSkeletonDataQueue = null;
+					m_LatestSkeletonFrame = null;
 				}
 				yield return null;
 			}
@@ -87,7 +87,7 @@ public class IMIPlayerManager
 
 		public void SetSkeletonFrame(StreamData frame)
 		{
-			m_StreamSkeletonDataQueue = frame;
+			m_LatestSkeletonFrame = frame;
 		}
 
 		/// <summary>

@@ -9,7 +9,7 @@ using HjStream;
 /// <summary>
 /// Polls the native skeleton library once per frame and turns up to MAX_PERSON_NUM people into a
 /// StreamData that holds 20 joints per person. The result goes to FrameDepthEvent and
-/// m_StreamDataQueue.
+/// m_LatestStreamData.
 /// </summary>
 public class ImiDecive
 {
@@ -344,7 +344,7 @@ public class ImiDecive
 
     /// <summary>
     /// The latest frame is stored before subscribers are notified, so a handler can also read
-    /// m_StreamDataQueue.
+    /// m_LatestStreamData.
     /// </summary>
     private void SetDepthFrameData(StreamData frame)
     {
@@ -355,11 +355,11 @@ public class ImiDecive
         }
     }
 
-    public StreamData m_StreamDataQueue;
+    public StreamData m_LatestStreamData;
 
     public void SetDepthEvent(StreamData frame)
     {
-            m_StreamDataQueue = frame;
+            m_LatestStreamData = frame;
     }
     /// <summary>
     /// The keypoint list is created only once, with MAX_PERSON_NUM entries. Each entry is

@@ -304,11 +304,11 @@ public class PlayerRenderer
 
                 //皇冠定位
                 // 下3/2/16
-                Vector2 v1 = jts[3].uiPos - jts[2].uiPos;
+                Vector2 shoulderToHead = jts[3].uiPos - jts[2].uiPos;
                 // The crown sits 1.5 times the joint-2-to-3 distance beyond joint 3, along the
                 // same direction.
-                Vector2 v2 = jts[3].uiPos + v1 * 1.5f;
-                hat.transform.anchoredPosition = v2;
+                Vector2 hatPos = jts[3].uiPos + shoulderToHead * 1.5f;
+                hat.transform.anchoredPosition = hatPos;
                 float angle = Angle180To360(PointToAngle(jts[2].uiPos, jts[3].uiPos));
                 // Subtracting 90 aligns the sprite's up axis with the 2-to-3 direction; a
                 // direction straight up gives 90 - 90 = 0.
