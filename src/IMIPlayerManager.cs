@@ -100,14 +100,13 @@ public class IMIPlayerManager
 
 		public IPlayerInfo GetPlayerInfoByID(int id)
 		{
-			Dictionary<int, IPlayerInfo> playerInfos = m_PlayerInfos;
-			if (playerInfos == null || playerInfos.Count <= 0)
+			if (m_PlayerInfos == null || m_PlayerInfos.Count <= 0)
 			{
 				return null;
 			}
-			if (playerInfos.ContainsKey(id))
+			if (m_PlayerInfos.ContainsKey(id))
 			{
-				return playerInfos[id];
+				return m_PlayerInfos[id];
 			}
 			return null;
 		}
